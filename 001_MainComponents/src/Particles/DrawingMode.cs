@@ -1,0 +1,7 @@
+namespace Particles
+{
+    /// <summary>
+    /// Blend mode used when drawing particles.
+    /// </summary>
+    public enum DrawingMode { Alpha, Additive, Blur }
+}

@@ -1,0 +1,154 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using GameStateManagement;
+using GUI.Controls;
+
+namespace Screens
+{
+	/// <summary>
+	/// A popup message box screen with an "ok" button.
+	/// </summary>
+	public class MessageBoxScreen : GameScreen
+	{
+		#region Fields
+
+		Button BackButton;
+		
+		string message;
+		InputAction menuSelect;
+		InputAction menuCancel;
+
+		#endregion
+
+		#region Events
+
+		public event EventHandler<PlayerIndexEventArgs> Accepted;
+		public event EventHandler<PlayerIndexEventArgs> Cancelled;
+
+		#endregion
+
+		#region Initialization
+
+
+		/// <summary>
+		/// Constructor automatically includes the standard "A=ok, B=cancel"
+		/// usage text prompt.
+		/// </summary>
+		public MessageBoxScreen(string message)
+			: this(message, true)
+		{ }
+
+
+		/// <summary>
+		/// Constructor lets the caller specify whether to include the standard
+		/// "A=ok, B=cancel" usage text prompt.
+		/// </summary>
+		public MessageBoxScreen(string message, bool includeUsageText)
+		{
+			// The usage text is appended to the message itself, so it is measured and centred
+			// together with it.
+			if (includeUsageText)
+			{
+				this.message = message + "\nA button, Space, Enter = ok" +
+											"\nB button, Esc = cancel";
+			}
+			else
+			{
+				this.message = message;
+			}
+			// As a popup, the screen below stays visible, dimmed by the fade in Draw.
+			IsPopup = true;
+
+			TransitionOnTime = TimeSpan.FromSeconds(0.2);
+			TransitionOffTime = TimeSpan.FromSeconds(0.2);
+
+			// The final true argument makes these actions fire on new presses only; they are built
+			// here but HandleInput does not read them.
+			menuSelect = new InputAction(
+				new Buttons[] { Buttons.A, Buttons.Start },
+				new Keys[] { Keys.Space, Keys.Enter }, true);
+
+			menuCancel = new InputAction(
+				new Buttons[] { Buttons.B, Buttons.Back },
+				new Keys[] { Keys.Escape, Keys.Back }, true);
+
+
+			BackButton = new Button("ok");
+			// The ok button only closes this screen; the Accepted and Cancelled events are never
+			// raised here.
+			BackButton.Tapped += new EventHandler<EventArgs>(BackButton_Tapped);
+		}
+
+		void BackButton_Tapped(object sender, EventArgs e)
+		{
+			ExitScreen();
+		}
+
+		public override void Activate(bool instancePreserved)
+		{
+			if (!instancePreserved)
+			{
+				ContentManager content = ScreenManager.Game.Content;
+			}
+		}
+
+		#endregion
+
+		#region Handle Input
+
+		public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+		{
+			base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+		}
+
+		public override void HandleInput(GameTime gameTime, InputState input)
+		{
+		}
+
+		#endregion
+
+		#region Draw
+
+		public override void Draw(GameTime gameTime)
+		{
+			SpriteBatch sprite_batch = ScreenManager.SpriteBatch;
+			SpriteFont font = ScreenManager.FontMenu;
+
+			// Dims the screen underneath to at most two thirds black, scaled by this screen's
+			// fade.
+			ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
+
+			Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
+			Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
+			Vector2 textSize = font.MeasureString(message);
+			// Centres the message text in the viewport.
+			Vector2 textPosition = (viewportSize - textSize) / 2;
+
+			// Places the button centre one button-height below the text and subtracts half the
+			// size so the button sits centred at that point.
+			BackButton.Position = new Vector2(viewportSize.X / 2, textPosition.Y + textSize.Y + BackButton.Size.Y) - BackButton.Size / 2;
+
+			Rectangle backgroundRectangle = new Rectangle((int)textPosition.X - 32,
+														(int)textPosition.Y - 16,
+														(int)textSize.X + 64,
+														(int)textSize.Y + 32);
+
+			Color color = Color.White * TransitionAlpha;
+
+			sprite_batch.Begin();
+
+			sprite_batch.DrawString(font, message, textPosition, color);
+			
+			BackButton.Draw(this);
+			
+			sprite_batch.End();
+		}
+
+
+		#endregion
+	}
+}

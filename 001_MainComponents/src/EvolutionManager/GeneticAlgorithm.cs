@@ -1,5 +1,5 @@
 using MainComponents;
-using MainComponents.MLP;
+using Bot = MainComponents.Bot;
 using System;
 using System.Collections.Generic;
 using System.Linq;

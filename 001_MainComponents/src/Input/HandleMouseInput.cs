@@ -248,7 +248,7 @@ namespace Input
                         {
                             // EndCell is in grid units, so it is scaled by WorldScale into world
                             // space to match the tower center.
-                            this.AttackArrowAll[i].SetPosition(GameWorld.Towers[i].Center, EndCell.V3 * Settings.WorldScale);
+                            this.AttackArrowAll[i].SetPosition(GameWorld.Towers[i].Center, EndCell.V3 * Settings.WorldScale, GameWorld.Towers[i].Center.Y);
                             this.AttackArrowAll[i].Draw(effect);
                         }
                     }

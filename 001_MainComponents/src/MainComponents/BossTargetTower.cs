@@ -81,7 +81,7 @@ namespace MainComponents
         {
             base.Update(game_time);
 
-            if (State != TowerState.Active)
+            if (State != TowerState.Idle)
             {
                 return;
             }

@@ -1388,7 +1388,7 @@ namespace MainComponents
             foreach (ObstacleBase obj in ObstaclesOnly)
             {
 
-                if (obj.Type == ObjectType.Spawn)
+                if (obj.Type == ObjectType.SpawnLocation)
                     continue;
 
                 Vector2 obj_pos = new Vector2(

@@ -245,7 +245,7 @@ namespace MainComponents
                 if (GameObjects[cell.Y][cell.X] == null)
                     return true;
                 // Area status empty is empty cell
-                if (GameObjects[cell.Y][cell.X].CellStatus() == AreaStatus.Empty)
+                if (GameObjects[cell.Y][cell.X].CellStatus() == AreaStatus.Free)
                     return true;
                 return false;
             }

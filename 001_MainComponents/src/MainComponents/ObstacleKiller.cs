@@ -85,7 +85,7 @@ namespace MainComponents
             CurrentPathIndex = InitPathIndex;
             PathDirection = 1;
             Color = Color.White;
-            BaseColors.Add(Color);
+            BlinkColors.Add(Color);
             if(Path != null)
             {
                 Center = Path[CurrentPathIndex].V3 * Scale;

@@ -368,8 +368,8 @@ namespace MainComponents {
                 Zinit = -(float)rnd.NextDouble() * (ZinitMax - ZinitMin) - ZinitMin - 25.0f;
             }
             for (int i = 0; i < Geometry3D.Count; i++) {
-                float y = Utils.Easing.InSine(t, Center.Y / Scale, Zinit - (Center.Y / Scale - YOffset), 1);
-                float val = Utils.Easing.InSine(t, 0.0f, 1, 1);
+                float y = GameEngine.DesktopGL.Utils.Easing.InSine(t, Center.Y / Scale, Zinit - (Center.Y / Scale - YOffset), 1);
+                float val = GameEngine.DesktopGL.Utils.Easing.InSine(t, 0.0f, 1, 1);
                 // With UseCenter the first sphere is the hub and is the one dropped along Y; the
                 // others spread outward by their offsets as val grows.
                 if (i == 0 && UseCenter == 1)
@@ -451,7 +451,7 @@ namespace MainComponents {
                 Zinit = -(float)rnd.NextDouble() * (ZinitMax - ZinitMin) - ZinitMin - 25.0f;
             }
             for (int i = 0; i < Geometry3D.Count; i++) {
-                float y = Utils.Easing.OutSine(t, Zinit, Center.Y / Scale - Zinit - YOffset / Scale, 1);
+                float y = GameEngine.DesktopGL.Utils.Easing.OutSine(t, Zinit, Center.Y / Scale - Zinit - YOffset / Scale, 1);
                 Geometry3D[i].Position = new Vector3(Center.X, y * Scale, Center.Z) + Geometry3DPosOffset[i];
             }
             return false;

@@ -4,7 +4,6 @@ namespace MainComponents
     using System.Collections.Generic;
     using System.Linq;
     using Graphic3D;
-    using LogicComponents;
     using Managers;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;

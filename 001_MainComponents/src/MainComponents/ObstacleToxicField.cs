@@ -3,7 +3,6 @@ namespace MainComponents
     using System;
     using System.Linq;
     using Graphic3D;
-    using LogicComponents;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using System.Xml;

@@ -5,7 +5,6 @@ namespace MainComponents
     using System.Linq;
     using System.Xml;
     using Graphic3D;
-    using LogicComponents;
     using Managers;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;

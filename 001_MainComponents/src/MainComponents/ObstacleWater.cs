@@ -1,7 +1,6 @@
 namespace MainComponents
 {
     using System;
-    using LogicComponents;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using System.Xml;

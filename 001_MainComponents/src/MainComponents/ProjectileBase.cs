@@ -16,7 +16,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Input;
 using MainComponents.Graphic3D;
 using MainComponents.GameObjects;
-using MainComponents.GUI;
 using MainComponents.Managers;
 
 namespace MainComponents

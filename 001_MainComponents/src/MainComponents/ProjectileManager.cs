@@ -3,7 +3,6 @@ namespace MainComponents
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using DividedSpheres;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;

@@ -76,8 +76,8 @@ namespace MainComponents
         public override void Update(MyGameTime game_time)
         {
             base.Update(game_time);
-            // Time counts only in the Normal state, so a tower that is not Normal does not charge.
-            if (State != ObjectState.Normal) return;
+            // Time counts only in the Idle state, so a tower that is not Idle does not charge.
+            if (State != TowerState.Idle) return;
 
             ElapsedAttackTime += game_time.UpdateCounter;
         }

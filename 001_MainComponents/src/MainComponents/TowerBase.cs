@@ -11,7 +11,6 @@ using MainComponents.Graphic3D;
 
 namespace MainComponents
 {
-    public enum TowerState { Idle, Upgrading, TeamChange};
 
     /// <summary>
     /// Abstract tower: generates energy on a fixed period, upgrades over a timed state, changes

@@ -3,12 +3,12 @@ using System.IO;
 using System.Xml;
 using System.Diagnostics;
 using Microsoft.Xna.Framework;
-using MainComponents.Particles;
 using System.Collections.Generic;
 using MainComponents.Graphic3D;
 using Microsoft.Xna.Framework.Graphics;
 using MainComponents.Managers;
 using MainComponents.GameObjects;
+using AsteroidManager = Managers.AsteroidManager;
 
 namespace MainComponents
 {

@@ -5,7 +5,7 @@ using XnaMatrix = Microsoft.Xna.Framework.Matrix;
 
 // The BepuPhysics DLL uses its own math classes (Vecotr3, Matrix, etc). This converts between
 // those and the corresponding MonoGame classes
-namespace Physics
+namespace MainComponents.Physics
 {
     /// <summary>
     /// Converts BEPUphysics math types to and from MonoGame types by copying each field; no

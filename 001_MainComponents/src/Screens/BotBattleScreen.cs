@@ -658,7 +658,7 @@ namespace Screens
                         dist_total += dist;
 
                         // reward calc
-                        reward += (GameInput[team - 1] as BotNN).CheckpointDist[i];
+                        reward += (float)(GameInput[team - 1] as BotNN).CheckpointDist[i];
                     }
 
                     else

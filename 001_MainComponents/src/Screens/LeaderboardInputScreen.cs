@@ -3,6 +3,7 @@ using Managers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MyGUI;
+using MainComponents;
 using System;
 
 namespace Screens

@@ -9,7 +9,7 @@ using GameStateManagement;
 
 using MyGUI;
 using MainComponents;
-using MainComponents.Settings;
+using static MainComponents.Settings;
 using System.Diagnostics;
 using Managers;
 using GameBackground;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using GameStateManagement;
 using Managers;
 using MainComponents;
-using Library;
 
 using MyGUI;
 

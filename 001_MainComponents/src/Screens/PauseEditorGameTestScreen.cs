@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Physics;
 
 using MainComponents;
-using Screens.Overlays;
-using Library;
 using MyGUI;
 using Managers;
 

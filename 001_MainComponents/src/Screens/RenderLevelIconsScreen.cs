@@ -1,4 +1,3 @@
-using System.Windows;
 using Managers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,17 +1,14 @@
 using System;
 using MyGUI;
-using Preview;
 using Managers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using GameStateManagement;
-using GameStateManagement.Event_Args;
 using GameBackground;
 using MainComponents;
 using System.Diagnostics;
 using System.Threading;
-using Physics.Collision;
 
 
 
@@ -434,7 +431,7 @@ namespace Screens
         }
         #endregion
         #region Handle Input
-        public override void KeyboardHadling(Input.InputState input)
+        public override void KeyboardHadling(GameStateManagement.InputState input)
         {
             base.KeyboardHadling(input);
         }        

@@ -5,16 +5,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MyGUI;
-using MyGUI.Sys;
-using MyGUI.Controls;
 using GameStateManagement;
 using MainComponents;
 using Managers;
 using GameEngine.Utils;
 using Microsoft.Xna.Framework.Input.Touch;
-using MyGUI.EventArguments;
-using MyGUI.Types;
-using PhysicsEngine;
 
 namespace Screens
 {

@@ -6,11 +6,7 @@ using Microsoft.Xna.Framework.Input;
 using GameStateManagement;
 using MainComponents;
 using Microsoft.Xna.Framework.Input.Touch;
-using MyGUI.EventArguments;
-using MyGUI.Controls;
-using MyGUI.Types;
 using MyGUI;
-using PhysicsEngine;
 
 
 namespace Screens

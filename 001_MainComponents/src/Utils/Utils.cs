@@ -69,7 +69,7 @@ namespace Utils
             // multiple of 4. Byte order is the machine's native order, as with BitConverter.
             return Enumerable.Range(0, bytes.Length/8).Select(offset => BitConverter.ToDouble(bytes, offset * 8)).ToArray();
         }
-        public static float[] GetFloat(byte[] bytes)
+        public static float[] GetFloat(this byte[] bytes)
         {
             return Enumerable.Range(0, bytes.Length / 4).Select(offset => BitConverter.ToSingle(bytes, offset * 4)).ToArray();
         }
@@ -77,7 +77,7 @@ namespace Utils
         {
             return values.SelectMany(value => BitConverter.GetBytes(value)).ToArray();
         }
-        public static byte[] GetBytes(float[] values)
+        public static byte[] GetBytes(this float[] values)
         {
             return values.SelectMany(value => BitConverter.GetBytes(value)).ToArray();
         }

@@ -1,6 +1,4 @@
 using GameStateManagement;
-using MainComponents.Input;
-using MainComponents.Messages;
 using MainComponents.GameObjects;
 using System.Collections.Generic;
 using System;

@@ -1,6 +1,5 @@
 using GameStateManagement;
 using Input;
-using MessagesFromCore;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using GameStateManagement;
 using Input;
-using MessagesFromCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;

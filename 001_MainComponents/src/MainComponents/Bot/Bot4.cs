@@ -1,6 +1,5 @@
 using GameStateManagement;
 using Input;
-using MessagesFromCore;
 using System.Collections.Generic;
 
 namespace MainComponents.Bot {

@@ -1,6 +1,5 @@
 using GameStateManagement;
 using Input;
-using MessagesFromCore;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using System;
@@ -30,7 +29,7 @@ namespace MainComponents.Bot {
             get; protected set;
         }
 
-        private void OnProjectileDestruction(object sender, MessagesFromCore.ProjectileManagerArgs event_args) {
+        private void OnProjectileDestruction(object sender, ProjectileManagerArgs event_args) {
             // Only the destruction of this brain's own free-moving projectile marks the bot dead.
             if (event_args.Projectile is ProjectileFreeMove && (event_args.Projectile as ProjectileFreeMove).Team == Brain.ID) {
                 IsDead = true;

@@ -3,7 +3,6 @@ using GameStateManagement;
 using Microsoft.Xna.Framework;
 using System;
 using System.Linq;
-using MainComponents.Input;
 
 namespace MainComponents.Bot
 {

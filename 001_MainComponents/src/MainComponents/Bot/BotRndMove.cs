@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameStateManagement;
-using MainComponents.Input;
 
 namespace MainComponents.Bot
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using MainComponents.GameObjects.GridCells;
 
 namespace MainComponents.GameObjects
 {

@@ -1,7 +1,6 @@
 using System;
 using MainComponents.Graphic3D;
 using Microsoft.Xna.Framework;
-using MainComponents.GameObjects.GridCells;
 using System.Xml;
 
 namespace MainComponents.GameObjects

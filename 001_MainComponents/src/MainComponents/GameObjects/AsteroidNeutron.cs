@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using MainComponents.GameObjects.GridCells;
 
 namespace MainComponents.GameObjects
 {
@@ -13,8 +12,14 @@ namespace MainComponents.GameObjects
         public AsteroidNeutron(Cell target, int world_elapsed_time_total, int latency, int energy) : base(target, world_elapsed_time_total, latency)
         {
             Type = ObjectType.NeutronAsteroid;
+            Color = Color.White;
             Energy = energy;
             
+        }
+        public override void InitializeGeometry()
+        {
+            Vector3 size = new Vector3(1) * Scale;
+            Geometry3D.Add(new Graphic3D.CubeActive(Center, Color, size));
         }
         public override void DamageObject(BaseObject obj)
         {

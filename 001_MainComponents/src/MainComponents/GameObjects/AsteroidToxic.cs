@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using MainComponents.GameObjects.GridCells;
 
 namespace MainComponents.GameObjects
 {
@@ -9,8 +8,14 @@ namespace MainComponents.GameObjects
         public AsteroidToxic(Cell target, int world_elapsed_time_total, int latency, int time) : base(target, world_elapsed_time_total, latency)
         {
             Type = ObjectType.ToxicAsteroid;
+            Color = Color.LimeGreen;
             // Energy holds the duration passed to ToxicDamage.
             Energy = time;
+        }
+        public override void InitializeGeometry()
+        {
+            Vector3 size = new Vector3(1) * Scale;
+            Geometry3D.Add(new Graphic3D.CubeActive(Center, Color, size));
         }
         public override void DamageObject(BaseObject obj)
         {

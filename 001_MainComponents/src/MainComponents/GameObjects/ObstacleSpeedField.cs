@@ -1,7 +1,6 @@
 using MainComponents.Graphic3D;
 using System.Collections.Generic;
 using System.Xml;
-using MainComponents.GameObjects.GridCells;
 using Microsoft.Xna.Framework;
 using System.Linq;
 using MainComponents.Managers;

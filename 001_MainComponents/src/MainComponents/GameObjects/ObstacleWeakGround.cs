@@ -1,5 +1,4 @@
 using System.Xml;
-using MainComponents.GameObjects.GridCells;
 using Microsoft.Xna.Framework;
 using MainComponents.GameObjects;
 

@@ -3,6 +3,11 @@ using System;
 namespace Input
 {
     /// <summary>
+    /// What a SyncData record holds, written in its first slot (towers write 0 there too).
+    /// </summary>
+    public enum SyncDataMessageType { GameObject }
+
+    /// <summary>
     /// Snapshot of one launched unit, used to compare game state between peers. The raw form is
     /// exactly nine ints, in the order used by the constructor and GetRawData.
     /// </summary>

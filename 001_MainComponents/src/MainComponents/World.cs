@@ -29,7 +29,7 @@ namespace MainComponents
 
         private GameObjectsManager GameObjectsManager;
         private ProjectileManager ProjectileManager;
-        private ParticleManager ParticleManager;
+        private readonly ParticleManager ParticleManager = new ParticleManager();
         private AsteroidManager AsteroidManager;
         private PlaneActive[,] StartTowerPlaneAll;
         private List<PlaneStretchable>[,] TowersPathLines;
@@ -247,9 +247,10 @@ namespace MainComponents
             GameObjectsManager.OnCheckPoint += Event_OnCheckPointActivation;
             ProjectileManager.OnProjectileCreation += Event_OnProjectileCreation;
             ProjectileManager.OnProjectileDestruction += Event_OnProjectileDestruction;
-            // ParticleManager is passed as it stands at this point; nothing in this class assigns
-            // it.
+            // Defence towers take their laser beams and their zone's ground cubes from these as
+            // they are built, so both are handed on before any tower is added.
             GameObjectsManager.SetParticleManager(ParticleManager);
+            GameObjectsManager.SetBackground(GameObjectsManager.Ground);
 
             StopWatch = new Stopwatch();
             StopWatch.Start();

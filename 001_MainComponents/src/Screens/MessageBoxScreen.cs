@@ -66,8 +66,7 @@ namespace Screens
 			TransitionOnTime = TimeSpan.FromSeconds(0.2);
 			TransitionOffTime = TimeSpan.FromSeconds(0.2);
 
-			// The final true argument makes these actions fire on new presses only; they are built
-			// here but HandleInput does not read them.
+			// The final true argument makes these actions fire on new presses only.
 			menuSelect = new InputAction(
 				new Buttons[] { Buttons.A, Buttons.Start },
 				new Keys[] { Keys.Space, Keys.Enter }, true);
@@ -78,13 +77,13 @@ namespace Screens
 
 
 			BackButton = new Button("ok");
-			// The ok button only closes this screen; the Accepted and Cancelled events are never
-			// raised here.
+			// A tap on the ok button accepts, as the select keys do.
 			BackButton.Tapped += new EventHandler<EventArgs>(BackButton_Tapped);
 		}
 
 		void BackButton_Tapped(object sender, EventArgs e)
 		{
+			Accepted?.Invoke(this, new PlayerIndexEventArgs(ControllingPlayer ?? PlayerIndex.One));
 			ExitScreen();
 		}
 
@@ -107,6 +106,19 @@ namespace Screens
 
 		public override void HandleInput(GameTime gameTime, InputState input)
 		{
+			PlayerIndex playerIndex;
+			if (menuSelect.Evaluate(input, ControllingPlayer, out playerIndex))
+			{
+				Accepted?.Invoke(this, new PlayerIndexEventArgs(playerIndex));
+				ExitScreen();
+			}
+			else if (menuCancel.Evaluate(input, ControllingPlayer, out playerIndex))
+			{
+				Cancelled?.Invoke(this, new PlayerIndexEventArgs(playerIndex));
+				ExitScreen();
+			}
+			else
+				BackButton.HandleInput(input);
 		}
 
 		#endregion

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using Input;
+using MainComponents;
+
+namespace Screens
+{
+    /// <summary>
+    /// The level editor: a campaign screen whose player input is the editor's mouse input, which
+    /// places, paints, moves and removes objects. The level is read from its file, not the cache,
+    /// so what was saved shows.
+    /// </summary>
+    public class LevelEditorScreen : GameCampaignScreen
+    {
+        private HandleMouseInputEditor EditorInput;
+        private LevelEditorState EditorState;
+
+        /// <summary>
+        /// The object picked in select mode, for the editor window to show.
+        /// </summary>
+        public BaseObject SelectedObject { get; private set; }
+
+        public LevelEditorScreen(int level) : this(new World(level, false, false), new LevelEditorState())
+        {
+            Level = level;
+        }
+
+        public LevelEditorScreen(int rows, int cols, LevelEditorState state) : this(new World(rows, cols), state ?? new LevelEditorState())
+        {
+        }
+
+        private LevelEditorScreen(World world, LevelEditorState state) : base(world.Rows, world.Cols)
+        {
+            MyWorld = world;
+            EditorState = state;
+            Settings.Editor = true;
+        }
+
+        protected override void SetUserInput(List<HandleInput> GameInput)
+        {
+            EditorInput = new HandleMouseInputEditor(MyWorld, MyCamera, this, EditorState, Team[0]);
+            GameInput.Add(EditorInput);
+        }
+
+        public HandleInput GetInput()
+        {
+            return EditorInput;
+        }
+
+        public void SaveLevel(int level)
+        {
+            MyWorld.Save(level);
+        }
+
+        public void SetEditorPanel(BaseObject obj)
+        {
+            SelectedObject = obj;
+        }
+    }
+}

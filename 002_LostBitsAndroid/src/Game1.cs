@@ -46,7 +46,7 @@ namespace LostBits.Android {
 
             // TV devices get no tap input, so only phones and tablets receive touch control.
             if (MainComponents.Settings.Device != "TV")
-                MainComponents.Settings.Input.Add(MainComponents.UserInput.Tap);
+                MainComponents.Settings.Input.Add(MainComponents.UserInput.Touch);
 
             MainComponents.Settings.DrawEditorInfo = false;
             IsMouseVisible = true;

@@ -37,27 +37,20 @@ namespace Tests
         [Fact]
         public void EffectsLoadWithEveryNameTheGameUses()
         {
-            using var game = new Game();
-            var graphics = new GraphicsDeviceManager(game);
-            ((IGraphicsDeviceManager)graphics).CreateDevice();
-            GraphicsDevice device = game.GraphicsDevice;
-            // GraphicManager.LoadContent would load all the game's content; only its device and size
-            // are needed here.
-            typeof(GraphicManager).GetProperty("Device").SetValue(null, device);
-            typeof(GraphicManager).GetProperty("Width").SetValue(null, device.PresentationParameters.BackBufferWidth);
-            typeof(GraphicManager).GetProperty("Height").SetValue(null, device.PresentationParameters.BackBufferHeight);
-            game.Content.RootDirectory = Path.Combine(AppContext.BaseDirectory, "Content");
+            TestGame.Run(manager =>
+            {
+                GraphicsDevice device = manager.GraphicsDevice;
+                EffectsManager.LoadContent(manager.Game.Content);
 
-            EffectsManager.LoadContent(game.Content);
-
-            var texture = new Texture2D(device, 1, 1);
-            texture.SetData(new[] { Color.White });
-            Check3D(EffectsManager.Lighting, texture, LightingParameters, "BasicColorDrawing", "BasicColorDrawingAdditive", "ShadowDepth");
-            Check3D(EffectsManager.Depth, texture, DepthParameters, "ShadowDepth");
-            Check3D(EffectsManager.Normal, texture, new[] { "m World", "m View", "m Projection" }, "NormalDepth");
-            CheckSprite(EffectsManager.Bloom, texture,
-                "t BLTexture", "t BloomTexture", "f BloomIntensity", "f BaseIntensity", "f BloomSaturation", "f BaseSaturation");
-            CheckSprite(EffectsManager.Postprocessing, texture, "2 ScreenResolution", "f EdgeWidth", "f EdgeIntensity");
+                var texture = new Texture2D(device, 1, 1);
+                texture.SetData(new[] { Color.White });
+                Check3D(EffectsManager.Lighting, texture, LightingParameters, "BasicColorDrawing", "BasicColorDrawingAdditive", "ShadowDepth");
+                Check3D(EffectsManager.Depth, texture, DepthParameters, "ShadowDepth");
+                Check3D(EffectsManager.Normal, texture, new[] { "m World", "m View", "m Projection" }, "NormalDepth");
+                CheckSprite(EffectsManager.Bloom, texture,
+                    "t BLTexture", "t BloomTexture", "f BloomIntensity", "f BaseIntensity", "f BloomSaturation", "f BaseSaturation");
+                CheckSprite(EffectsManager.Postprocessing, texture, "2 ScreenResolution", "f EdgeWidth", "f EdgeIntensity");
+            });
         }
 
         private static void Check3D(Effect effect, Texture2D texture, string[] parameters, params string[] techniques)

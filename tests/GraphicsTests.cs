@@ -19,14 +19,9 @@ namespace Tests
         [Fact]
         public void LoadContentLoadsEveryAssetAndSavesRenderTargetAsPng()
         {
-            using (Game game = new Game())
+            // The game has loaded its content through GraphicManager.LoadContent.
+            TestGame.Run(_ =>
             {
-                GraphicsDeviceManager graphics = new GraphicsDeviceManager(game);
-                ((IGraphicsDeviceManager)graphics).CreateDevice();
-                game.Content.RootDirectory = "Content";
-
-                GraphicManager.LoadContent(game.Content);
-
                 foreach (PropertyInfo property in typeof(GraphicManager).GetProperties(BindingFlags.Public | BindingFlags.Static))
                 {
                     object value = property.GetValue(null);
@@ -44,22 +39,24 @@ namespace Tests
                     Assert.Equal(225, saved.Width);
                     Assert.Equal(112, saved.Height);
                 }
-            }
+            });
         }
 
         [Fact]
         public void PlayTrackPlaysOnlyWithMusicOn()
         {
-            SoundManager.LoadContent(new ContentManager(new GameServiceContainer(), "Content"));
+            TestGame.Run(_ =>
+            {
+                // The main menu plays its track as the game starts.
+                SoundManager.StopTrack();
+                MainComponents.Settings.UserSettings.MusicOn = false;
+                SoundManager.PlayTrack("menu", true);
+                Assert.False(SoundManager.IsPlaying());
 
-            MainComponents.Settings.UserSettings.MusicOn = false;
-            SoundManager.PlayTrack("menu", true);
-            Assert.False(SoundManager.IsPlaying());
-
-            MainComponents.Settings.UserSettings.MusicOn = true;
-            SoundManager.PlayTrack("menu", true);
-            Assert.True(SoundManager.IsPlaying());
-            SoundManager.StopTrack();
+                MainComponents.Settings.UserSettings.MusicOn = true;
+                SoundManager.PlayTrack("menu", true);
+                Assert.True(SoundManager.IsPlaying());
+            });
         }
     }
 }

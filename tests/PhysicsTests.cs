@@ -39,36 +39,42 @@ namespace Tests
         [Fact]
         public void BoxAboveGroundFallsAndRestsOnIt()
         {
-            var space = new PhysicalSpace();
-            space.CreateGround(new OneTileGround());
-            // A body with mass and no mover is moved by physics alone.
-            var box = new CubeTower(new Vector3(0, 2, 0) * S, Color.Red, new Vector3(0.5f) * S);
-            box.PhysicsBox = new Box(new BEPUutilities.Vector3(0, 2 * S, 0), S / 2, S / 2, S / 2, 1);
-            box.PhysicsMover = null;
-            space.AddObjects(new List<BaseObject3D> { box });
+            TestGame.Run(_ =>
+            {
+                var space = new PhysicalSpace();
+                space.CreateGround(new OneTileGround());
+                // A body with mass and no mover is moved by physics alone.
+                var box = new CubeTower(new Vector3(0, 2, 0) * S, Color.Red, new Vector3(0.5f) * S);
+                box.PhysicsBox = new Box(new BEPUutilities.Vector3(0, 2 * S, 0), S / 2, S / 2, S / 2, 1);
+                box.PhysicsMover = null;
+                space.AddObjects(new List<BaseObject3D> { box });
 
-            Run(space, 180);
+                Run(space, 180);
 
-            Assert.Equal(-S / 4, box.PhysicsBox.Position.Y, S / 100);
-            Assert.Equal(0, box.PhysicsBox.Position.X, S / 100);
-            Assert.Equal(0, box.PhysicsBox.LinearVelocity.Length(), S / 100);
+                Assert.Equal(-S / 4, box.PhysicsBox.Position.Y, S / 100);
+                Assert.Equal(0, box.PhysicsBox.Position.X, S / 100);
+                Assert.Equal(0, box.PhysicsBox.LinearVelocity.Length(), S / 100);
+            });
         }
 
         [Fact]
         public void MoverBringsBodyToTarget()
         {
-            var space = new PhysicalSpace();
-            var cube = new CubeTower(Vector3.Zero, Color.White, Vector3.One * S);
-            space.AddObjects(new List<BaseObject3D> { cube });
+            TestGame.Run(_ =>
+            {
+                var space = new PhysicalSpace();
+                var cube = new CubeTower(Vector3.Zero, Color.White, Vector3.One * S);
+                space.AddObjects(new List<BaseObject3D> { cube });
 
-            // The Position setter gives the object's EntityMover its new target.
-            cube.Position = new Vector3(3, 1, 2) * S;
-            Run(space, 1);
+                // The Position setter gives the object's EntityMover its new target.
+                cube.Position = new Vector3(3, 1, 2) * S;
+                Run(space, 1);
 
-            BEPUutilities.Vector3 p = cube.PhysicsBox.Position;
-            Assert.Equal(3 * S, p.X, 1f);
-            Assert.Equal(1 * S, p.Y, 1f);
-            Assert.Equal(2 * S, p.Z, 1f);
+                BEPUutilities.Vector3 p = cube.PhysicsBox.Position;
+                Assert.Equal(3 * S, p.X, 1f);
+                Assert.Equal(1 * S, p.Y, 1f);
+                Assert.Equal(2 * S, p.Z, 1f);
+            });
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
 using Screens;
 using Xunit;
@@ -7,11 +9,24 @@ namespace Tests
     public class StartTests
     {
         [Fact]
-        public void LauncherStartsTheMainMenuAndTheGameExitsCleanly()
+        public void LauncherStartsTheGameOnTheMainMenu()
         {
             TestGame.Frames(10);
             TestGame.Run(manager => Assert.IsType<MainMenuScreen>(manager.GetScreens().Last()));
-            Assert.Null(TestGame.Exit());
+        }
+
+        /// <summary>
+        /// The start program in a process of its own, closed as a player closes it: Esc on the main
+        /// menu (xdotool types it into the game's window).
+        /// </summary>
+        [Fact]
+        public void EscOnTheMainMenuExitsTheGameCleanly()
+        {
+            using Process game = Process.Start(new ProcessStartInfo("dotnet", "LostBitsAndroid.dll") { WorkingDirectory = AppContext.BaseDirectory });
+            for (int i = 0; i < 60 && !game.WaitForExit(1000); i++)
+                Process.Start("xdotool", $"search --pid {game.Id} windowfocus key Escape").WaitForExit();
+            Assert.True(game.HasExited);
+            Assert.Equal(0, game.ExitCode);
         }
     }
 }

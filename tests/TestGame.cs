@@ -48,13 +48,15 @@ namespace Tests
         {
             if (GameThread != null)
                 return;
-            GameError = null;
             GameThread = new Thread(() =>
             {
+                // MonoGame takes the first thread that touched it for the one that draws; on a
+                // program's main thread that is the game's, here it is made so.
+                typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+                    .GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic)
+                    .SetValue(null, Environment.CurrentManagedThreadId);
                 try { Android.Launcher.Program.Main(); }
                 catch (Exception e) { GameError = e; }
-                // Graphics resources are freed on the thread that made them.
-                Instance?.Dispose();
             });
             GameThread.Start();
             // The game is taken once its screen manager has loaded its content, so its first frames
@@ -102,19 +104,6 @@ namespace Tests
             Run(m => end = Frame + count);
             while (Frame < end && GameThread.IsAlive)
                 Thread.Sleep(5);
-        }
-
-        /// <summary>
-        /// Exits the game as Esc on the main menu does and waits for the launcher to return;
-        /// the next Run starts it again.
-        /// </summary>
-        public static Exception Exit()
-        {
-            Run(m => m.Game.Exit());
-            GameThread.Join();
-            Instance = null;
-            GameThread = null;
-            return GameError;
         }
 
         /// <summary>

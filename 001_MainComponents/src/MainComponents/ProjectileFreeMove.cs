@@ -61,7 +61,7 @@ namespace MainComponents
             Speed = 2.2f;
             // In milliseconds, compared against ElapsedTime in UpdateApperingState.
             AppearingTime = 1000;
-            Size = new Vector3(4 * Scale, 4 * Scale, 4 * Scale);
+            Size = new Vector3(Scale / 4, Scale / 4, Scale / 4);
             Color = Color.White;
 
 

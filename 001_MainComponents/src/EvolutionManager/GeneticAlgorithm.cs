@@ -207,9 +207,8 @@ namespace EvolutionManager
         {
             Random random = new Random(Guid.NewGuid().GetHashCode());
 
-            // This truncates instead of rounding up, so when the elite count was rounded up, the
-            // last elite is also mutated; for example 50 at 0.15 keeps 8 elites but only skips 7.
-            int elitism_population = (int)(NextGeneration.Count() * ElitismChance);
+            // Rounded up as in Elitism, so every elite is skipped; for example 50 at 0.15 skips 8.
+            int elitism_population = (int)Math.Ceiling(NextGeneration.Count() * ElitismChance);
 
             for (int i = elitism_population; i < NextGeneration.Count(); ++i)
             {

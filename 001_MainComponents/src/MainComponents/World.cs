@@ -641,6 +641,9 @@ namespace MainComponents
         public void AddCharacter(Cell pos, int team, int energy)
         {
             ProjectileManager.AddCharacter(pos, team, energy);
+            // A new character starts with no checkpoint steps and a state the bots can read at once.
+            CheckPointsMinSteps[team] = new float[CheckpointsNb()];
+            UpdateCharacterState(team);
         }
 
         //----------------------------------------------------------------------------------
@@ -900,6 +903,7 @@ namespace MainComponents
             GameObjectsManager.Update(MyTime);
             PhysicalSpace.Update(MyTime);
             AsteroidManager.Update(MyTime);
+            UpdateCharacterState();
 
             StopStartTimer();
         }

@@ -30,7 +30,10 @@ namespace Screens
             // ScreenLoadded, so exactly one level is built per cycle.
             if (!AllScreenLoadded && !ScreenLoadded)
             { 
-                GameScreen = new GameCampaignScreen(CurrentLevel, true);
+                // Its objects load in the constructor (this screen never updates it), and it
+                // draws into SceneRenderTarget2, the target saved below.
+                GameScreen = new GameCampaignScreen(CurrentLevel, false);
+                GameScreen.Draw2Screen = false;
                 GameScreen.ScreenManager = ScreenManager;
                 GameScreen.Activate(false);
                 ScreenLoadded = true;
@@ -73,6 +76,8 @@ namespace Screens
             Vector2 size = GraphicManager.FontMenuSmall.MeasureString(message);
             Vector2 position = new Vector2((GraphicManager.Width - size.X) /2 , (GraphicManager.Height - size.Y) / 2);
 
+            // The levels are drawn off screen, so nothing else clears the screen under the message.
+            GraphicManager.Clear(Color.Black);
             GraphicManager.SpriteBatch.Begin();
             GraphicManager.SpriteBatch.DrawString(GraphicManager.FontMenuSmall, message, position, Color.Red);
             GraphicManager.SpriteBatch.End();

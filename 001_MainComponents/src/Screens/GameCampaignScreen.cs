@@ -66,7 +66,7 @@ namespace Screens
         double ElapsedTimeStop;
         bool IsActivated;
         bool IsGUIInitialized;
-        bool ShowStory = true;
+        protected bool ShowStory = true;
         public bool UseTrasitionAlphaInMenu;
 
         private List<ObstacleCheckPoint> ActivatedCheckpoints = new List<ObstacleCheckPoint>();

@@ -33,12 +33,25 @@ namespace Screens
             MyWorld = world;
             EditorState = state;
             Settings.Editor = true;
+            // The loader, not the ScreenManager, runs this screen, so nothing else sets the player.
+            ControllingPlayer = Microsoft.Xna.Framework.PlayerIndex.One;
+            // The player's intro story is not for the editor.
+            ShowStory = false;
         }
 
         protected override void SetUserInput(List<HandleInput> GameInput)
         {
             EditorInput = new HandleMouseInputEditor(MyWorld, MyCamera, this, EditorState, Team[0]);
             GameInput.Add(EditorInput);
+        }
+
+        /// <summary>
+        /// The level being edited is not played to its end: with no checkpoint to check, the
+        /// campaign's rule would call it won at once and open the victory screen.
+        /// </summary>
+        protected override bool VictoryCodition()
+        {
+            return false;
         }
 
         public HandleInput GetInput()

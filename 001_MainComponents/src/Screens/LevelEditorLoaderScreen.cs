@@ -42,9 +42,6 @@ namespace Screens
             this.CurrentLevel= level;
         }
 
-        /// <summary>
-        /// The new screen gets no ScreenManager here, unlike the other creation paths.
-        /// </summary>
         public void LoadGameFiledLevel(int level)
         {
             if (this.GameScreen != null)
@@ -53,6 +50,7 @@ namespace Screens
             }
 
             this.GameScreen = new LevelEditorScreen(level);
+            this.GameScreen.ScreenManager = this.ScreenManager;
             this.GameScreen.Activate(false);
         }
 

@@ -35,9 +35,8 @@ namespace DevTools
         }
 
         /// <summary>
-        /// The editor window's part: 0-9 choose the object to place (ActiveObject by number),
-        /// Tab toggles select mode, N makes a new 8x16 level, S saves and L loads the level,
-        /// PageUp/PageDown change the level number.
+        /// The editor window's part: 0-9 choose the object to place, Tab toggles select mode, N
+        /// makes a new 8x16 level, S saves and L loads the level, PageUp/PageDown change its number.
         /// </summary>
         protected override void Update(GameTime gameTime)
         {
@@ -46,14 +45,18 @@ namespace DevTools
             {
                 for (Keys k = Keys.D0; k <= Keys.D9; k++)
                     if (Pressed(keys, k))
-                        Editor.SetActiveObject(EditorObjects[k - Keys.D0]);
-                if (Pressed(keys, Keys.Tab)) Editor.SetSelectObject(SelectMode = !SelectMode);
+                        Active = EditorObjects[k - Keys.D0];
+                if (Pressed(keys, Keys.Tab)) SelectMode = !SelectMode;
                 if (Pressed(keys, Keys.N)) Editor.NewGameFiledLevel(8, 16);
                 if (Pressed(keys, Keys.S)) Editor.SaveGameFiledLevel(EditorLevel);
                 if (Pressed(keys, Keys.L)) Editor.LoadGameFiledLevel(EditorLevel);
                 if (Pressed(keys, Keys.PageUp)) Editor.SetGameLevel(++EditorLevel);
                 if (Pressed(keys, Keys.PageDown) && EditorLevel > 1) Editor.SetGameLevel(--EditorLevel);
-                Window.Title = string.Format("editor: level {0}, {1}{2}", EditorLevel, ActiveName, SelectMode ? ", select" : "");
+                // Each new or loaded level comes with fresh editor input: the window's choices are
+                // handed on every frame, so they hold for whichever level is shown.
+                Editor.SetActiveObject(Active);
+                Editor.SetSelectObject(SelectMode);
+                Window.Title = string.Format("editor: level {0}, {1}{2}", EditorLevel, Active, SelectMode ? ", select" : "");
             }
             LastKeys = keys;
             base.Update(gameTime);
@@ -65,15 +68,12 @@ namespace DevTools
             ActiveObject.TowerOrdinary, ActiveObject.Killer, ActiveObject.Water, ActiveObject.Hole,
             ActiveObject.RespawnLocation, ActiveObject.Mover
         };
+        private ActiveObject Active = ActiveObject.Wall;
         private bool SelectMode;
-        private string ActiveName = "";
 
         private bool Pressed(KeyboardState keys, Keys key)
         {
-            bool pressed = keys.IsKeyDown(key) && LastKeys.IsKeyUp(key);
-            if (pressed && key >= Keys.D0 && key <= Keys.D9)
-                ActiveName = EditorObjects[key - Keys.D0].ToString();
-            return pressed;
+            return keys.IsKeyDown(key) && LastKeys.IsKeyUp(key);
         }
 
         public static GameScreen CreateScreen(string[] args)

@@ -3,15 +3,21 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using GameEngine.Utils;
+using GameStateManagement;
 using MainComponents;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Screens;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// NetManager against the in-process leaderboard stand-in, reached through LEADERBOARD_URL.
+    /// NetManager against the in-process leaderboard stand-in, reached through LEADERBOARD_URL, and
+    /// the leaderboard screens of the running game (TestGame).
     /// </summary>
     public class LeaderboardTests
     {
@@ -66,6 +72,89 @@ namespace Tests
 
             Environment.SetEnvironmentVariable("LEADERBOARD_URL", null);
             await Assert.ThrowsAsync<InvalidOperationException>(() => new NetManager().PostMessage(Entry("id-a", "Ann", 1)));
+        }
+    
+        /// <summary>
+        /// Opens the leaderboard over the main menu, as the menu's button does, waits for the name
+        /// input it opens, writes the name into the input's name field and presses Enter on the "E"
+        /// key, which has the focus.
+        /// </summary>
+        private static LeaderboardScreen Submit(string name)
+        {
+            LeaderboardScreen board = null;
+            TestGame.Run(m => m.AddScreen(board = new LeaderboardScreen(m.GetScreens().OfType<MainMenuScreen>().Single(), true), null));
+            LeaderboardInputScreen input = null;
+            for (int i = 0; i < 100 && input?.ScreenState != ScreenState.Active; i++)
+            {
+                TestGame.Frames(5);
+                TestGame.Run(m => input = m.GetScreens().OfType<LeaderboardInputScreen>().SingleOrDefault());
+            }
+            TestGame.Run(m =>
+            {
+                var form = (MyGUI.Form)typeof(MenuScreen).GetField("MainControls", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(input);
+                form.Controls[0].Text = name;
+                input.HandleInput(new GameTime(), TestGame.Press(Keys.Enter));
+                input.HandleInput(new GameTime(), TestGame.Press());
+            });
+            return board;
+        }
+
+        private static void WaitUntil(Func<ScreenManager, bool> done)
+        {
+            bool ok = false;
+            for (int i = 0; i < 100 && !ok; i++)
+            {
+                TestGame.Frames(5);
+                TestGame.Run(m => ok = done(m));
+            }
+            Assert.True(ok);
+        }
+
+        [Fact]
+        public void SubmittedNameIsMaskedSavedAndShownOnTheBoard()
+        {
+            int port = FreePort();
+            LeaderboardServer.Server server = new LeaderboardServer.Server();
+            server.Start(port);
+            Environment.SetEnvironmentVariable("LEADERBOARD_URL", $"http://127.0.0.1:{port}/");
+            try
+            {
+                // "Kurac" is listed with a capital; the on-screen keys type lower case only.
+                LeaderboardScreen board = Submit("bkurac");
+                Assert.Equal("b*****", Settings.UserSettings.UserName);
+                Assert.Equal("b*****", SettingsUser.Load().UserName);
+
+                WaitUntil(m => board.ShowLeaderboard);
+                var rows = (List<string>)typeof(LeaderboardScreen).GetField("LeaderboardRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
+                Assert.Contains(rows, r => r.StartsWith("1. b***** "));
+
+                // Esc, released, closes the board.
+                InputState esc = new InputState();
+                typeof(InputState).GetProperty(nameof(InputState.PreviousKeyboardStates)).SetValue(esc, new KeyboardState(Keys.Escape));
+                TestGame.Run(m => board.HandleInput(new GameTime(), esc));
+                WaitUntil(m => !m.GetScreens().Contains(board));
+            }
+            finally
+            {
+                server.Stop();
+                Environment.SetEnvironmentVariable("LEADERBOARD_URL", null);
+            }
+        }
+
+        [Fact]
+        public void DebugModeNamesSwitchDebugModeAndCloseWithoutSavingTheName()
+        {
+            string name = Settings.UserSettings.UserName;
+
+            LeaderboardScreen board = Submit("debugmodeon");
+            Assert.True(Settings.DebugModeIsOn);
+            Assert.False(board.RequestLeaderbaord);
+            WaitUntil(m => !m.GetScreens().Contains(board));
+
+            board = Submit("debugmodeoff");
+            Assert.False(Settings.DebugModeIsOn);
+            WaitUntil(m => !m.GetScreens().Contains(board));
+            Assert.Equal(name, Settings.UserSettings.UserName);
         }
     }
 }

@@ -22,8 +22,7 @@ namespace Screens
         };
 
         /// <summary>
-        /// The lowercased name is searched for these words. Entries that contain capitals can never
-        /// match that lowercased text.
+        /// The lowercased name is searched for these words, each lowercased too.
         /// </summary>
         string[] badwords = {
             "@$$", "AssMonkey", "Assface", "Biatch", "BlowJob", "CarpetMuncher", "Clit", "Cock", "CockSucker", "Ekrem",
@@ -434,8 +433,8 @@ namespace Screens
 
         /// <summary>
         /// Matching is done on a lowercased copy, but Replace runs on the original case-sensitive
-        /// text. An entry is masked only where its spelling appears exactly as typed. Each match
-        /// becomes asterisks of the same length, for example "crap" becomes "****".
+        /// text. An entry is masked only where its lowercase spelling appears exactly as typed.
+        /// Each match becomes asterisks of the same length, for example "crap" becomes "****".
         /// </summary>
         private string CorrectName(string name)
         {
@@ -443,10 +442,10 @@ namespace Screens
             name = name.ToLower();
             foreach (string word in badwords)
             {
-                if (name.IndexOf(word) > -1)
+                if (name.IndexOf(word.ToLower()) > -1)
                 {
                     string repl = new string('*', word.Length);
-                    new_name = new_name.Replace(word, repl);
+                    new_name = new_name.Replace(word.ToLower(), repl);
                 }
             }
             return new_name;

@@ -11,8 +11,8 @@ namespace Tests
         [Fact]
         public void LauncherStartsTheGameOnTheMainMenu()
         {
-            TestGame.Frames(10);
-            TestGame.Run(manager => Assert.IsType<MainMenuScreen>(manager.GetScreens().Last()));
+            TestGame.Frames(1);
+            Assert.IsType<MainMenuScreen>(Assert.Single(TestGame.FirstScreens));
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using System.Threading;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Xunit;
 
 namespace Tests
 {
@@ -23,7 +24,12 @@ namespace Tests
         private static Thread GameThread;
         private static Exception GameError;
         private static Game Instance;
-        public static int Frame;
+        private static Action Watch;
+
+        /// <summary>
+        /// The screens the game started with.
+        /// </summary>
+        public static GameScreen[] FirstScreens;
 
         [ModuleInitializer]
         internal static void KeepUserFilesApart()
@@ -38,9 +44,9 @@ namespace Tests
 
             public override void Update(GameTime gameTime)
             {
-                Frame++;
                 while (Work.TryTake(out Action action))
                     action();
+                Watch?.Invoke();
             }
         }
 
@@ -66,8 +72,12 @@ namespace Tests
             {
                 Thread.Sleep(50);
                 var game = instance.GetValue(null) as Game;
-                if (game?.Components.OfType<ScreenManager>().FirstOrDefault()?.SpriteBatch != null)
+                ScreenManager manager = game?.Components.OfType<ScreenManager>().FirstOrDefault();
+                if (manager?.SpriteBatch != null)
+                {
+                    FirstScreens = manager.GetScreens();
                     Instance = game;
+                }
             }
             if (Instance == null)
                 throw new InvalidOperationException("the game did not start", GameError);
@@ -100,10 +110,80 @@ namespace Tests
         /// </summary>
         public static void Frames(int count)
         {
-            int end = -1;
-            Run(m => end = Frame + count);
-            while (Frame < end && GameThread.IsAlive)
-                Thread.Sleep(5);
+            Until(m => --count <= 0);
+        }
+
+        /// <summary>
+        /// A fresh main menu, as the program starts with, in place of whatever screens are open.
+        /// </summary>
+        public static void MainMenu()
+        {
+            Run(m =>
+            {
+                foreach (GameScreen screen in m.GetScreens())
+                    m.RemoveScreen(screen);
+                m.AddScreen(new Screens.MainMenuScreen(), PlayerIndex.One);
+            });
+            Until(m => m.GetTopScreen() is Screens.MainMenuScreen menu && menu.ScreenState == ScreenState.Active);
+        }
+
+        /// <summary>
+        /// Lets frames pass until the condition, checked on the game's thread after each frame's
+        /// update, holds (at most a minute of them).
+        /// </summary>
+        public static void Until(Func<ScreenManager, bool> condition)
+        {
+            int left = 3600;
+            bool met = false;
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            Run(m => Watch = () =>
+            {
+                try { met = condition(m); }
+                catch (Exception e) { error = e; }
+                if (met || error != null || --left == 0)
+                {
+                    Watch = null;
+                    done.Set();
+                }
+            });
+            while (!done.Wait(100))
+                if (!GameThread.IsAlive)
+                    throw new InvalidOperationException("the game stopped", GameError);
+            if (error != null)
+                ExceptionDispatchInfo.Throw(error);
+            Assert.True(met, "the game did not get there");
+        }
+
+        /// <summary>
+        /// The player points at the named control of the screen and clicks it.
+        /// </summary>
+        public static void Click(GameScreen screen, string name)
+        {
+            Run(m =>
+            {
+                var gui = (MyGUI.Form)typeof(GameScreen).GetField("GUIManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+                MyGUI.Control control = Find(gui, name);
+                Raise(control, "onMouseEnter");
+                typeof(MyGUI.Control).GetMethod("Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, null);
+            });
+        }
+
+        private static MyGUI.Control Find(MyGUI.Form form, string name)
+        {
+            foreach (MyGUI.Control control in form.Controls)
+            {
+                MyGUI.Control found = control.Name == name ? control : control is MyGUI.Form inner ? Find(inner, name) : null;
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        private static void Raise(MyGUI.Control control, string name)
+        {
+            var handler = (MyGUI.EHandler)typeof(MyGUI.Control).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(control);
+            handler?.Invoke(control);
         }
 
         /// <summary>
@@ -113,6 +193,16 @@ namespace Tests
         {
             var input = new InputState();
             typeof(InputState).GetProperty(nameof(InputState.CurrentKeyboardStates)).SetValue(input, new KeyboardState(keys));
+            return input;
+        }
+
+        /// <summary>
+        /// The input state of one frame in which the given keys came up.
+        /// </summary>
+        public static InputState Release(params Keys[] keys)
+        {
+            var input = new InputState();
+            typeof(InputState).GetProperty(nameof(InputState.PreviousKeyboardStates)).SetValue(input, new KeyboardState(keys));
             return input;
         }
     }

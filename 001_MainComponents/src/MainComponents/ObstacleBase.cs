@@ -35,6 +35,7 @@ namespace MainComponents
         {
             Geometry3D = new System.Collections.Generic.List<MainComponents.Graphic3D.BaseObject3D>();
             Geometry3D.Add(new MainComponents.Graphic3D.CubeBackground(Center, Color, Size, true));
+            Geometry3DPosOffset.Add(Microsoft.Xna.Framework.Vector3.Zero);
         }
         public override string GetObjectInfo()
         {

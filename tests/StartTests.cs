@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Screens;
 using Xunit;
@@ -22,7 +23,10 @@ namespace Tests
         [Fact]
         public void EscOnTheMainMenuExitsTheGameCleanly()
         {
-            using Process game = Process.Start(new ProcessStartInfo("dotnet", "LostBitsAndroid.dll") { WorkingDirectory = AppContext.BaseDirectory });
+            var start = new ProcessStartInfo("dotnet", "LostBitsAndroid.dll") { WorkingDirectory = AppContext.BaseDirectory };
+            // A user file of its own, apart from the one the tests' game writes.
+            start.Environment["XDG_CONFIG_HOME"] = Directory.CreateTempSubdirectory("lostbits").FullName;
+            using Process game = Process.Start(start);
             for (int i = 0; i < 60 && !game.WaitForExit(1000); i++)
                 Process.Start("xdotool", $"search --pid {game.Id} windowfocus key Escape").WaitForExit();
             Assert.True(game.HasExited);

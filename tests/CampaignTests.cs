@@ -35,13 +35,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// A level over the main menu, built as the level select builds it.
+        /// A level over the main menu, built as the level select builds it, the menu its parent.
         /// </summary>
         private static GameCampaignScreen Play(int max_level, int level)
         {
             Progress(max_level);
             TestGame.MainMenu();
-            TestGame.Run(m => m.AddScreen(new GameCampaignScreen(level, false), PlayerIndex.One));
+            TestGame.Run(m => m.AddScreen(new GameCampaignScreen(level, false) { ParentMenuScreen = m.GetTopScreen() }, PlayerIndex.One));
             GameCampaignScreen game = null;
             TestGame.Until(m => (game = Level(m, level)) != null);
             return game;
@@ -140,6 +140,26 @@ namespace Tests
             TestGame.Click(pause, "exit");
             TestGame.Until(m => m.GetTopScreen() is MainMenuScreen menu && menu.ScreenState == ScreenState.Active
                 && !m.GetScreens().OfType<GameCampaignScreen>().Any());
+        }
+
+        [Fact]
+        public void WinningTheLastLevelShowsTheFinalScreenAndStory()
+        {
+            // V checks every checkpoint in debug mode (the name "debugmodeon" on the leaderboard).
+            GameCampaignScreen game = Play(Settings.LevelMax, Settings.LevelMax);
+            TestGame.Run(m => Settings.DebugModeIsOn = true);
+            try
+            {
+                TestGame.Until(m =>
+                {
+                    game.HandleInput(new GameTime(), TestGame.Press(Keys.V));
+                    return m.GetTopScreen().GetType().Name == "StoryScreen" && m.GetScreens().Any(s => s.GetType().Name == "FinalCampaignScreen");
+                });
+            }
+            finally
+            {
+                TestGame.Run(m => Settings.DebugModeIsOn = false);
+            }
         }
 
         [Fact]

@@ -99,17 +99,6 @@ namespace Tests
             return board;
         }
 
-        private static void WaitUntil(Func<ScreenManager, bool> done)
-        {
-            bool ok = false;
-            for (int i = 0; i < 100 && !ok; i++)
-            {
-                TestGame.Frames(5);
-                TestGame.Run(m => ok = done(m));
-            }
-            Assert.True(ok);
-        }
-
         [Fact]
         public void SubmittedNameIsMaskedSavedAndShownOnTheBoard()
         {
@@ -124,7 +113,7 @@ namespace Tests
                 Assert.Equal("b*****", Settings.UserSettings.UserName);
                 Assert.Equal("b*****", SettingsUser.Load().UserName);
 
-                WaitUntil(m => board.ShowLeaderboard);
+                TestGame.Until(m => board.ShowLeaderboard);
                 var rows = (List<string>)typeof(LeaderboardScreen).GetField("LeaderboardRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
                 Assert.Contains(rows, r => r.StartsWith("1. b***** "));
 
@@ -132,7 +121,7 @@ namespace Tests
                 InputState esc = new InputState();
                 typeof(InputState).GetProperty(nameof(InputState.PreviousKeyboardStates)).SetValue(esc, new KeyboardState(Keys.Escape));
                 TestGame.Run(m => board.HandleInput(new GameTime(), esc));
-                WaitUntil(m => !m.GetScreens().Contains(board));
+                TestGame.Until(m => !m.GetScreens().Contains(board));
             }
             finally
             {
@@ -149,11 +138,11 @@ namespace Tests
             LeaderboardScreen board = Submit("debugmodeon");
             Assert.True(Settings.DebugModeIsOn);
             Assert.False(board.RequestLeaderbaord);
-            WaitUntil(m => !m.GetScreens().Contains(board));
+            TestGame.Until(m => !m.GetScreens().Contains(board));
 
             board = Submit("debugmodeoff");
             Assert.False(Settings.DebugModeIsOn);
-            WaitUntil(m => !m.GetScreens().Contains(board));
+            TestGame.Until(m => !m.GetScreens().Contains(board));
             Assert.Equal(name, Settings.UserSettings.UserName);
         }
     }

@@ -130,6 +130,19 @@ namespace Tests
         }
 
         [Fact]
+        public void RPutsTheHeroBackAtTheSpawn()
+        {
+            GameCampaignScreen game = Play(2, 1);
+            Walk(game, Keys.Down, 3);
+            TestGame.Run(m => game.HandleInput(new GameTime(), TestGame.Press(Keys.R)));
+            TestGame.Until(m =>
+            {
+                Cell at = Hero(game)?.GridPosition;
+                return at != null && at.X == 1 && at.Y == 1;
+            });
+        }
+
+        [Fact]
         public void PauseThenExitReturnsToTheMainMenu()
         {
             GameCampaignScreen game = Play(2, 1);
@@ -176,6 +189,31 @@ namespace Tests
             TestGame.Until(m => m.GetTopScreen() is MainMenuScreen && !m.GetScreens().OfType<OptionsScreen>().Any());
 
             Assert.Equal(1, SettingsUser.Load().MaxLevel);
+        }
+
+        [Fact]
+        public void OptionsMusicAndGamepadRotationAreKeptInTheUserFile()
+        {
+            Progress(2);
+            TestGame.MainMenu();
+            GameScreen screen = null;
+            TestGame.Run(m => screen = m.GetTopScreen());
+            TestGame.Click(screen, "options");
+            TestGame.Until(m => (screen = m.GetTopScreen()) is OptionsScreen && screen.ScreenState == ScreenState.Active);
+            bool music = false, rotated = false;
+            TestGame.Run(m =>
+            {
+                music = Settings.UserSettings.MusicOn;
+                rotated = Settings.UserSettings.GamepadRotated;
+            });
+            TestGame.Click(screen, "music");
+            TestGame.Click(screen, "gamepad");
+            TestGame.Click(screen, "back");
+            TestGame.Until(m => m.GetTopScreen() is MainMenuScreen && !m.GetScreens().OfType<OptionsScreen>().Any());
+
+            SettingsUser user = SettingsUser.Load();
+            Assert.Equal(!music, user.MusicOn);
+            Assert.Equal(!rotated, user.GamepadRotated);
         }
 
         [Fact]

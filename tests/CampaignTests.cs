@@ -48,17 +48,25 @@ namespace Tests
         }
 
         /// <summary>
+        /// A fresh main menu, a click on the named button, and the screen it opens once active.
+        /// </summary>
+        private static GameScreen FromMainMenu<TScreen>(string button) where TScreen : GameScreen
+        {
+            TestGame.MainMenu();
+            GameScreen screen = null;
+            TestGame.Run(m => screen = m.GetTopScreen());
+            TestGame.Click(screen, button);
+            TestGame.Until(m => (screen = m.GetTopScreen()) is TScreen && screen.ScreenState == ScreenState.Active);
+            return screen;
+        }
+
+        /// <summary>
         /// Main menu, Play, then a level button of the level select.
         /// </summary>
         private static GameCampaignScreen StartLevel(int max_level, int level)
         {
             Progress(max_level);
-            TestGame.MainMenu();
-            GameScreen menu = null;
-            TestGame.Run(m => menu = m.GetTopScreen());
-            TestGame.Click(menu, "play");
-            TestGame.Until(m => m.GetTopScreen() is SelectCampaignScreen select && select.ScreenState == ScreenState.Active);
-            TestGame.Run(m => menu = m.GetTopScreen());
+            GameScreen menu = FromMainMenu<SelectCampaignScreen>("play");
             TestGame.Click(menu, "level" + level);
             GameCampaignScreen game = null;
             TestGame.Until(m => (game = Level(m, level)) != null);
@@ -91,12 +99,7 @@ namespace Tests
             GameCampaignScreen game = StartLevel(2, 2);
             Assert.Equal(2, game.Level);
 
-            TestGame.MainMenu();
-            GameScreen menu = null;
-            TestGame.Run(m => menu = m.GetTopScreen());
-            TestGame.Click(menu, "play");
-            TestGame.Until(m => m.GetTopScreen() is SelectCampaignScreen select && select.ScreenState == ScreenState.Active);
-            TestGame.Run(m => menu = m.GetTopScreen());
+            GameScreen menu = FromMainMenu<SelectCampaignScreen>("play");
             TestGame.Click(menu, "level3");
             TestGame.Frames(120);
             TestGame.Run(m => Assert.DoesNotContain(m.GetScreens(), s => s is GameCampaignScreen g && g.Level == 3 && g.ScreenState == ScreenState.Active));
@@ -179,11 +182,7 @@ namespace Tests
         public void OptionsResetGoesBackToTheFirstLevelAndIsKeptInTheUserFile()
         {
             Progress(5);
-            TestGame.MainMenu();
-            GameScreen screen = null;
-            TestGame.Run(m => screen = m.GetTopScreen());
-            TestGame.Click(screen, "options");
-            TestGame.Until(m => (screen = m.GetTopScreen()) is OptionsScreen && screen.ScreenState == ScreenState.Active);
+            GameScreen screen = FromMainMenu<OptionsScreen>("options");
             TestGame.Click(screen, "reset");
             TestGame.Click(screen, "back");
             TestGame.Until(m => m.GetTopScreen() is MainMenuScreen && !m.GetScreens().OfType<OptionsScreen>().Any());
@@ -195,11 +194,7 @@ namespace Tests
         public void OptionsMusicAndGamepadRotationAreKeptInTheUserFile()
         {
             Progress(2);
-            TestGame.MainMenu();
-            GameScreen screen = null;
-            TestGame.Run(m => screen = m.GetTopScreen());
-            TestGame.Click(screen, "options");
-            TestGame.Until(m => (screen = m.GetTopScreen()) is OptionsScreen && screen.ScreenState == ScreenState.Active);
+            GameScreen screen = FromMainMenu<OptionsScreen>("options");
             bool music = false, rotated = false;
             TestGame.Run(m =>
             {

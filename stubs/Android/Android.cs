@@ -46,7 +46,7 @@ namespace Android.App
         {
         }
 
-        /// <summary>The game draws into its own window here, so the view (null: nothing registers one) is not shown.</summary>
+        /// <summary>Shows the view filling the screen: see AndroidGameActivity.</summary>
         public virtual void SetContentView(View view)
         {
         }

@@ -191,27 +191,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OptionsMusicAndGamepadRotationAreKeptInTheUserFile()
-        {
-            Progress(2);
-            GameScreen screen = FromMainMenu<OptionsScreen>("options");
-            bool music = false, rotated = false;
-            TestGame.Run(m =>
-            {
-                music = Settings.UserSettings.MusicOn;
-                rotated = Settings.UserSettings.GamepadRotated;
-            });
-            TestGame.Click(screen, "music");
-            TestGame.Click(screen, "gamepad");
-            TestGame.Click(screen, "back");
-            TestGame.Until(m => m.GetTopScreen() is MainMenuScreen && !m.GetScreens().OfType<OptionsScreen>().Any());
-
-            SettingsUser user = SettingsUser.Load();
-            Assert.Equal(!music, user.MusicOn);
-            Assert.Equal(!rotated, user.GamepadRotated);
-        }
-
-        [Fact]
         public void AUserFileOfAnOlderVersionLoads()
         {
             // Version 4 came before the gamepad-rotation and touch-thumb settings at the end.

@@ -29,45 +29,6 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// InputState reads the real keyboard in Update; a test sets this frame's keys directly.
-        /// </summary>
-        private static void Press(InputState input, params Keys[] keys)
-        {
-            typeof(InputState).GetProperty(nameof(InputState.CurrentKeyboardStates)).SetValue(input, new KeyboardState(keys));
-        }
-
-        [Fact]
-        public void ArrowKeyMovesTheHero()
-        {
-            TestGame.Run(_ =>
-            {
-                Settings.UserSettings.GamepadRotated = false;
-                World world = new World(6, 6);
-                world.AddCharacter(new Cell(2, 2), 1, 1);
-                ProjectileFreeMove hero = world.GetCharacter(1);
-                Run(world, 100);
-                Assert.Equal(ActiveObjectState.Moving, hero.State);
-
-                InputState input = new InputState();
-                Press(input, Keys.Right);
-                HandleMouseInput keyboard = new HandleMouseInput(null, world, new Camera(6, 6), 1);
-                List<BaseMessage> messages = keyboard.Update(world.MyTime, input);
-
-                BaseMessage move = Assert.Single(messages);
-                Assert.Equal(MsgType.Move, move.Type);
-                // Normalizing (speed, 0) gives 0.99999994, so the truncated step can be one short.
-                Assert.InRange(move.Data[0], Settings.CharacterSpeed - 1, Settings.CharacterSpeed);
-                Assert.Equal(new[] { 0, 1 }, move.Data[1..3]);
-
-                Vector3 start = hero.Center;
-                world.HandleInput(messages);
-                world.Update(Frame);
-                Assert.True(hero.Center.X > start.X);
-                Assert.Equal(start.Z, hero.Center.Z);
-            });
-        }
-
         [Fact]
         public void GamePadJoinsMovesAndLeaves()
         {

@@ -1,15 +1,12 @@
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
 
-using MainComponents;
-
 namespace Managers
 {
     /// <summary>
-    /// Loads the music tracks and sound effects and plays the music. The tracks play only while
-    /// the user's MusicOn is set; the callers check SoundOn before playing an effect.
+    /// Loads the music tracks and sound effects and plays the music. The callers check MusicOn
+    /// before playing a track and SoundOn before playing an effect.
     /// </summary>
     public static class SoundManager
     {
@@ -40,12 +37,10 @@ namespace Managers
 
         /// <summary>
         /// Plays the track "menu", "track1" or "final" from its start, unless it is already
-        /// playing. Does nothing while music is off.
+        /// playing.
         /// </summary>
         public static void PlayTrack(string name, bool loop)
         {
-            if (!Settings.UserSettings.MusicOn)
-                return;
             MediaPlayer.IsRepeating = loop;
             if (name == CurrentTrack && IsPlaying())
                 return;
@@ -70,12 +65,12 @@ namespace Managers
         }
 
         /// <summary>
-        /// Sets the music volume; values above 1 (the callers' fade-in passes milliseconds) play
-        /// at full volume.
+        /// Sets the music volume; MediaPlayer plays values above 1 (the callers' fade-in passes
+        /// milliseconds) at full volume.
         /// </summary>
         public static void SetVolume(float volume)
         {
-            MediaPlayer.Volume = MathHelper.Clamp(volume, 0, 1);
+            MediaPlayer.Volume = volume;
         }
 
         public static bool IsPlaying()

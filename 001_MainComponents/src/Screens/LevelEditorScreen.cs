@@ -14,11 +14,6 @@ namespace Screens
         private HandleMouseInputEditor EditorInput;
         private LevelEditorState EditorState;
 
-        /// <summary>
-        /// The object picked in select mode, for the editor window to show.
-        /// </summary>
-        public BaseObject SelectedObject { get; private set; }
-
         public LevelEditorScreen(int level) : this(new World(level, false, false), new LevelEditorState())
         {
             Level = level;
@@ -64,9 +59,11 @@ namespace Screens
             MyWorld.Save(level);
         }
 
+        /// <summary>
+        /// The editor window that would show the picked object's parameters is not here.
+        /// </summary>
         public void SetEditorPanel(BaseObject obj)
         {
-            SelectedObject = obj;
         }
     }
 }

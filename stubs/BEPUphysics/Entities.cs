@@ -1,5 +1,4 @@
 // Replacement for BEPUphysics' entities, written from this project's calls.
-using BEPUphysics.Materials;
 using BEPUphysics.PositionUpdating;
 using BEPUutilities;
 
@@ -22,7 +21,6 @@ namespace BEPUphysics.Entities
         /// Kept for the callers; every contact is resolved by overlap after each step either way.
         /// </summary>
         public PositionUpdateMode PositionUpdateMode { get; set; }
-        public Material Material { get; set; } = new Material();
         public float Mass { get; }
         public bool IsDynamic => Mass > 0;
         internal Vector3 HalfExtents;
@@ -82,23 +80,10 @@ namespace BEPUphysics.Entities.Prefabs
     }
 }
 
-namespace BEPUphysics.Materials
-{
-    public class Material
-    {
-        /// <summary>
-        /// Sliding speed lost per unit of speed taken off along the contact normal; the pair uses
-        /// the mean of both bodies' values.
-        /// </summary>
-        public float KineticFriction = 0.5f;
-    }
-}
-
 namespace BEPUphysics.PositionUpdating
 {
     public enum PositionUpdateMode
     {
-        Discrete,
         Continuous
     }
 }

@@ -99,15 +99,8 @@ namespace BEPUphysics
             float vn = Vector3.Dot(rel, n);
             if (vn >= 0)
                 return;
-            // The approach speed is removed, and friction takes up to friction * that speed off
-            // the sliding speed.
-            Vector3 slide = rel - n * vn;
-            float slide_speed = slide.Length();
-            float friction = (a.Material.KineticFriction + b.Material.KineticFriction) / 2;
-            float slide_change = Math.Min(slide_speed, -vn * friction);
+            // The approach speed is removed.
             Vector3 change = n * vn;
-            if (slide_speed > 0)
-                change += slide * (slide_change / slide_speed);
             a.LinearVelocity += change * (inv_a / inv_sum);
             b.LinearVelocity -= change * (inv_b / inv_sum);
         }

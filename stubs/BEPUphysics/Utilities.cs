@@ -14,8 +14,6 @@ namespace BEPUutilities
             Z = z;
         }
 
-        public float Length() => System.MathF.Sqrt(X * X + Y * Y + Z * Z);
-
         public static float Dot(Vector3 a, Vector3 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

@@ -174,3 +174,8 @@ namespace MainComponents.Physics
         private float NextRandom() => (float)Random.NextDouble() * 2 - 1;
     }
 }
+
+// Icosphere.cs names this BEPUphysics namespace in a using line and uses nothing from it.
+namespace BEPUphysics.Materials
+{
+}

@@ -32,7 +32,7 @@ namespace Particles
 
         public Color Color
         {
-            get => _color;
+            get { return _color; }
             set
             {
                 _color = value;

@@ -20,14 +20,16 @@ namespace MainComponents.Physics
         private const float BitLifeTime = 5f;
         private Space Space = new Space();
         /// <summary>
-        /// In order of creation, so the oldest bits are at the front.
+        /// In order of creation, so the oldest bits are at the front; BitDieTimes holds the time
+        /// at which each one vanishes.
         /// </summary>
-        private readonly List<(BaseObject3D Cube, float DieTime)> Bits = new List<(BaseObject3D Cube, float DieTime)>();
+        private readonly List<BaseObject3D> Bits = new List<BaseObject3D>();
+        private readonly List<float> BitDieTimes = new List<float>();
         private readonly Random Random = new Random();
         private float Time;
         private float FinalAnimationT;
 
-        public int Size => Space.Entities.Count;
+        public int Size { get { return Space.Entities.Count; } }
 
         public PhysicalSpace()
         {
@@ -76,7 +78,8 @@ namespace MainComponents.Physics
                 Vector3 velocity = (Vector3.Normalize(offset) * 2 + new Vector3(NextRandom(), 3 + NextRandom(), NextRandom())) * Settings.WorldScale;
                 cube.PhysicsBox.LinearVelocity = new BEPUutilities.Vector3(velocity.X, velocity.Y, velocity.Z);
                 Space.Add(cube.PhysicsBox);
-                Bits.Add((cube, Time + BitLifeTime));
+                Bits.Add(cube);
+                BitDieTimes.Add(Time + BitLifeTime);
                 SetBitWorld(cube);
             }
         }
@@ -104,13 +107,14 @@ namespace MainComponents.Physics
             float dt = game_time.ElapsedTimeMilliseconds / 1000f;
             Space.Update(dt);
             Time += dt;
-            while (Bits.Count > 0 && Bits[0].DieTime <= Time)
+            while (Bits.Count > 0 && BitDieTimes[0] <= Time)
             {
-                Space.Remove(Bits[0].Cube.PhysicsBox);
+                Space.Remove(Bits[0].PhysicsBox);
                 Bits.RemoveAt(0);
+                BitDieTimes.RemoveAt(0);
             }
-            foreach (var bit in Bits)
-                SetBitWorld(bit.Cube);
+            foreach (BaseObject3D bit in Bits)
+                SetBitWorld(bit);
         }
 
         /// <summary>
@@ -124,17 +128,17 @@ namespace MainComponents.Physics
                 FinalAnimationT = 0;
             float drop = (MathF.Cos(t * MathF.PI / 2) - MathF.Cos(FinalAnimationT * MathF.PI / 2)) * 25 * Settings.WorldScale;
             FinalAnimationT = t;
-            foreach (var bit in Bits)
+            foreach (BaseObject3D bit in Bits)
             {
-                bit.Cube.PhysicsBox.Position += new BEPUutilities.Vector3(0, drop, 0);
-                SetBitWorld(bit.Cube);
+                bit.PhysicsBox.Position += new BEPUutilities.Vector3(0, drop, 0);
+                SetBitWorld(bit);
             }
         }
 
         public void Draw(Effect effect)
         {
-            foreach (var bit in Bits)
-                bit.Cube.Draw(effect);
+            foreach (BaseObject3D bit in Bits)
+                bit.Draw(effect);
         }
 
         /// <summary>
@@ -144,6 +148,7 @@ namespace MainComponents.Physics
         {
             Space = new Space { Gravity = Space.Gravity };
             Bits.Clear();
+            BitDieTimes.Clear();
         }
 
         private void Add(BaseObject3D o)
@@ -171,7 +176,10 @@ namespace MainComponents.Physics
             cube.SetWord(Matrix.CreateScale(cube.Size) * MathConverter.Convert(cube.PhysicsBox.WorldTransform));
         }
 
-        private float NextRandom() => (float)Random.NextDouble() * 2 - 1;
+        private float NextRandom()
+        {
+            return (float)Random.NextDouble() * 2 - 1;
+        }
     }
 }
 

@@ -18,8 +18,9 @@ namespace GameEngine.Utils
 
         public async Task<string> PostMessage(string message)
         {
-            string url = Environment.GetEnvironmentVariable("LEADERBOARD_URL")
-                ?? throw new InvalidOperationException("LEADERBOARD_URL is not set");
+            string url = Environment.GetEnvironmentVariable("LEADERBOARD_URL");
+            if (url == null)
+                throw new InvalidOperationException("LEADERBOARD_URL is not set");
 
             using HttpResponseMessage response = await Client.PostAsync(url, new StringContent(message, Encoding.UTF8, "application/json"));
             response.EnsureSuccessStatusCode();

@@ -32,12 +32,12 @@ namespace Xamarin.Essentials
     {
         public static DeviceIdiom Idiom { get; } =
             Environment.GetEnvironmentVariable("ANDROID_STUB_IDIOM") == "TV" ? DeviceIdiom.TV : DeviceIdiom.Tablet;
-        public static string Model => Idiom.ToString();
-        public static string Manufacturer => "MonoGame DesktopGL";
-        public static string Name => Environment.MachineName;
-        public static string VersionString => Environment.OSVersion.VersionString;
-        public static DevicePlatform Platform => DevicePlatform.Android;
-        public static DeviceType DeviceType => DeviceType.Virtual;
+        public static string Model { get { return Idiom.ToString(); } }
+        public static string Manufacturer { get { return "MonoGame DesktopGL"; } }
+        public static string Name { get { return Environment.MachineName; } }
+        public static string VersionString { get { return Environment.OSVersion.VersionString; } }
+        public static DevicePlatform Platform { get { return DevicePlatform.Android; } }
+        public static DeviceType DeviceType { get { return DeviceType.Virtual; } }
     }
 
     public enum DisplayOrientation { Landscape }
@@ -54,9 +54,9 @@ namespace Xamarin.Essentials
 
         public double Width { get; }
         public double Height { get; }
-        public double Density => 1;
-        public DisplayOrientation Orientation => DisplayOrientation.Landscape;
-        public DisplayRotation Rotation => DisplayRotation.Rotation0;
+        public double Density { get { return 1; } }
+        public DisplayOrientation Orientation { get { return DisplayOrientation.Landscape; } }
+        public DisplayRotation Rotation { get { return DisplayRotation.Rotation0; } }
     }
 
     public static class DeviceDisplay

@@ -22,7 +22,7 @@ namespace BEPUphysics.Entities
         /// </summary>
         public PositionUpdateMode PositionUpdateMode { get; set; }
         public float Mass { get; }
-        public bool IsDynamic => Mass > 0;
+        public bool IsDynamic { get { return Mass > 0; } }
         internal Vector3 HalfExtents;
 
         protected Entity(Vector3 position, Vector3 half_extents, float mass)

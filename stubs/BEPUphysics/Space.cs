@@ -20,12 +20,27 @@ namespace BEPUphysics
         private readonly List<Entity> sorted = new List<Entity>();
 
         public Vector3 Gravity { get; set; }
-        public IReadOnlyList<Entity> Entities => entities;
+        public IReadOnlyList<Entity> Entities { get { return entities; } }
 
-        public void Add(Entity entity) => entities.Add(entity);
-        public void Remove(Entity entity) => entities.Remove(entity);
-        public void Add(EntityMover mover) => movers.Add(mover);
-        public void Remove(EntityMover mover) => movers.Remove(mover);
+        public void Add(Entity entity)
+        {
+            entities.Add(entity);
+        }
+
+        public void Remove(Entity entity)
+        {
+            entities.Remove(entity);
+        }
+
+        public void Add(EntityMover mover)
+        {
+            movers.Add(mover);
+        }
+
+        public void Remove(EntityMover mover)
+        {
+            movers.Remove(mover);
+        }
 
         public void Update(float dt)
         {

@@ -14,11 +14,25 @@ namespace BEPUutilities
             Z = z;
         }
 
-        public static float Dot(Vector3 a, Vector3 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+        public static float Dot(Vector3 a, Vector3 b)
+        {
+            return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+        }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3 operator *(Vector3 v, float f) => new Vector3(v.X * f, v.Y * f, v.Z * f);
+        public static Vector3 operator +(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+        }
+
+        public static Vector3 operator -(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+        }
+
+        public static Vector3 operator *(Vector3 v, float f)
+        {
+            return new Vector3(v.X * f, v.Y * f, v.Z * f);
+        }
     }
 
     /// <summary>
@@ -38,6 +52,6 @@ namespace BEPUutilities
         public float M21, M22, M23;
         public float M31, M32, M33;
 
-        public static Matrix3x3 Identity => new Matrix3x3 { M11 = 1, M22 = 1, M33 = 1 };
+        public static Matrix3x3 Identity { get { return new Matrix3x3 { M11 = 1, M22 = 1, M33 = 1 }; } }
     }
 }

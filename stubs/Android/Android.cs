@@ -26,10 +26,8 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
 
-        public string[] Actions { get; }
         public string[] Categories { get; set; }
         public bool AutoVerify { get; set; }
     }
@@ -75,7 +73,7 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Keyboard = 0x10, KeyboardHidden = 0x20, Navigation = 0x40, Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum Permission { Denied = -1, Granted = 0 }
+    public enum Permission { }
 }
 
 namespace Android.Content.Res
@@ -124,13 +122,13 @@ namespace Android.Views
         ImmersiveSticky = 0x1000
     }
 
-    public enum StatusBarVisibility { Visible = 0 }
+    public enum StatusBarVisibility { }
 }
 
 namespace Android.Widget
 {
     // Named by a using line only.
-    public class FrameLayout : Android.Views.View
+    public class FrameLayout
     {
     }
 }

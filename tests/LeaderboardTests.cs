@@ -72,9 +72,7 @@ namespace Tests
                 Assert.Contains(rows, r => r.StartsWith("1. b***** "));
 
                 // Esc, released, closes the board.
-                InputState esc = new InputState();
-                typeof(InputState).GetProperty(nameof(InputState.PreviousKeyboardStates)).SetValue(esc, new KeyboardState(Keys.Escape));
-                TestGame.Run(m => board.HandleInput(new GameTime(), esc));
+                TestGame.Run(m => board.HandleInput(new GameTime(), TestGame.Release(Keys.Escape)));
                 TestGame.Until(m => !m.GetScreens().Contains(board));
             }
             finally

@@ -108,14 +108,17 @@ namespace Tests
             Environment.SetEnvironmentVariable("LEADERBOARD_URL", $"http://127.0.0.1:{port}/");
             try
             {
-                // "Kurac" is listed with a capital; the on-screen keys type lower case only.
-                LeaderboardScreen board = Submit("bkurac");
-                Assert.Equal("b*****", Settings.UserSettings.UserName);
-                Assert.Equal("b*****", SettingsUser.Load().UserName);
+                // "Kurac" is listed with a capital; the on-screen keys type lower case only, and
+                // a space.
+                LeaderboardScreen board = Submit("bkurac x");
+                Assert.Equal("b***** x", Settings.UserSettings.UserName);
+                Assert.Equal("b***** x", SettingsUser.Load().UserName);
 
+                // The board is drawn with the name's space as '_', in one column.
                 TestGame.Until(m => board.ShowLeaderboard);
                 var rows = (List<string>)typeof(LeaderboardScreen).GetField("LeaderboardRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
-                Assert.Contains(rows, r => r.StartsWith("1. b***** "));
+                Assert.Contains(rows, r => r.StartsWith("1. b*****_x "));
+                TestGame.Frames(5);
 
                 // Esc, released, closes the board.
                 InputState esc = new InputState();

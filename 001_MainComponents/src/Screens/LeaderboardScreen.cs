@@ -277,9 +277,9 @@ namespace Screens
 
             for (int i=0; i<leaderboard_list.Count; ++i)
             {
-                // The row is split on spaces when drawn, so a name containing a space moves the
-                // later values into the wrong columns.
-                string l_row = String.Format("{0}. {1} {2} {3} {4}", i + 1, leaderboard_list[i].name, leaderboard_list[i].scoretime, leaderboard_list[i].maxlevel, leaderboard_list[i].score);
+                // The row is split on spaces when drawn, so a name's spaces are drawn as '_' and
+                // the name stays one column.
+                string l_row = String.Format("{0}. {1} {2} {3} {4}", i + 1, leaderboard_list[i].name.Replace(' ', '_'), leaderboard_list[i].scoretime, leaderboard_list[i].maxlevel, leaderboard_list[i].score);
 
                 bool insert_row = false;
 
@@ -322,7 +322,7 @@ namespace Screens
             if (!player_row)
             {
                 var ld = MainComponents.Settings.UserSettings.GetLeaderboadDataRaw();
-                string l_row = String.Format("{0}. {1} {2} {3} {4}", 1000, ld.name, ld.scoretime, ld.maxlevel, ld.score);
+                string l_row = String.Format("{0}. {1} {2} {3} {4}", 1000, ld.name.Replace(' ', '_'), ld.scoretime, ld.maxlevel, ld.score);
                 this.Title = this.Title + l_row + "\n";
                 this.LeaderboardRows.Add(l_row);
                 this.LeaderboardRowColors.Add(new Color(182, 78, 67));

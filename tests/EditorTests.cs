@@ -61,7 +61,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ClickedWallIsSavedAndLoadedBack()
+        public void ClickedWallAndRespawnLocationAreSavedAndLoadedBack()
         {
             string file = Settings.FullLevelPath(Level);
             TestGame.Run(_ =>
@@ -76,14 +76,22 @@ namespace Tests
                     Click(loader, cell);
                     Assert.Equal(cell, Editor(loader).CurrentCell);
                     Assert.Equal(ObjectType.Wall, Editor(loader).GameWorld.GetObject(cell)?.Type);
+                    // A respawn location of difficulty 2, as the editor window's panel sets it.
+                    var respawn = new Cell(1, 2);
+                    Editor(loader).SetEditorState(new LevelEditorState { RespawnDifficultyLevel = 2 });
+                    loader.SetActiveObject(ActiveObject.RespawnLocation);
+                    Click(loader, respawn);
 
                     loader.SaveGameFiledLevel(Level);
-                    Assert.Contains("Type=\"Wall\" X=\"4\" Y=\"2\"", File.ReadAllText(file));
+                    string saved = File.ReadAllText(file);
+                    Assert.Contains("Type=\"Wall\" X=\"4\" Y=\"2\"", saved);
+                    Assert.Matches("Type=\"RespawnLocation\" X=\"1\" Y=\"2\" [^>]*DifficultyLevel=\"2\"", saved);
 
                     loader.NewGameFiledLevel(4, 6);
                     Assert.Null(Editor(loader).GameWorld.GetObject(cell));
                     loader.LoadGameFiledLevel(Level);
                     Assert.Equal(ObjectType.Wall, Editor(loader).GameWorld.GetObject(cell)?.Type);
+                    Assert.Equal(2, ((ObstacleRespawnLocation)Editor(loader).GameWorld.GetObject(respawn)).DifficultyLevel);
                 }
                 finally
                 {

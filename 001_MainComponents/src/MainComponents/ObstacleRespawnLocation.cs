@@ -15,8 +15,6 @@ namespace MainComponents
     /// </summary>
     public class ObstacleRespawnLocation : ObstacleCheckPoint
     {
-        public int DifficultyLevel;
-
         /// <summary>
         /// Initializes a new instance of the <see cref="ObstacleRespawnLocation"/> class.
         /// </summary>
@@ -138,7 +136,6 @@ namespace MainComponents
         public override void SaveObjectParams(XmlWriter writer)
         {
             base.SaveObjectParams(writer);
-            writer.WriteAttributeString("DifficultyLevel", DifficultyLevel.ToString());
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using GameStateManagement;
 using MainComponents.Bot;
 using Screens;
 using Xunit;
@@ -49,16 +48,7 @@ namespace Tests
                 });
                 string fitness = "NNBot/Level_0001/Fitness.txt";
                 for (int i = 0; i < 100 && !File.Exists(fitness); i++)
-                {
                     TestGame.Frames(10);
-                    // The intro story that the base screen shows a new player is closed, as a user
-                    // closes it.
-                    TestGame.Run(manager =>
-                    {
-                        foreach (GameScreen story in manager.GetScreens().Where(s => s.GetType().Name == "StoryScreen"))
-                            manager.RemoveScreen(story);
-                    });
-                }
                 Assert.StartsWith("gen.:0 pop. size:4 ", Assert.Single(File.ReadAllLines(fitness)));
 
                 using var reader = new BinaryReader(File.OpenRead("NNBot/Level_0001/Generation_0000.bin"));

@@ -62,6 +62,8 @@ namespace Screens
 
             TransitionOnTime = TimeSpan.FromSeconds(0);
             TransitionOffTime = TimeSpan.FromSeconds(0);
+            // The player's intro story is not for the trainer.
+            ShowStory = false;
 
             GameResults = new List<BattleResult>();
 

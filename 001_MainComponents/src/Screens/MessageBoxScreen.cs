@@ -21,6 +21,8 @@ namespace Screens
 		string message;
 		InputAction menuSelect;
 		InputAction menuCancel;
+		bool selectDown;
+		bool cancelDown;
 
 		#endregion
 
@@ -66,14 +68,15 @@ namespace Screens
 			TransitionOnTime = TimeSpan.FromSeconds(0.2);
 			TransitionOffTime = TimeSpan.FromSeconds(0.2);
 
-			// The final true argument makes these actions fire on new presses only.
+			// The final false argument makes these actions read a held key or button; HandleInput
+			// acts when it comes up.
 			menuSelect = new InputAction(
 				new Buttons[] { Buttons.A, Buttons.Start },
-				new Keys[] { Keys.Space, Keys.Enter }, true);
+				new Keys[] { Keys.Space, Keys.Enter }, false);
 
 			menuCancel = new InputAction(
 				new Buttons[] { Buttons.B, Buttons.Back },
-				new Keys[] { Keys.Escape, Keys.Back }, true);
+				new Keys[] { Keys.Escape, Keys.Back }, false);
 
 
 			BackButton = new Button("ok");
@@ -107,18 +110,24 @@ namespace Screens
 		public override void HandleInput(GameTime gameTime, InputState input)
 		{
 			PlayerIndex playerIndex;
-			if (menuSelect.Evaluate(input, ControllingPlayer, out playerIndex))
+			// The box acts when its key comes up, as the menus below act on a key's release: so
+			// the whole key press is the box's, and its release does not reach them.
+			bool select = menuSelect.Evaluate(input, ControllingPlayer, out playerIndex);
+			bool cancel = menuCancel.Evaluate(input, ControllingPlayer, out playerIndex);
+			if (selectDown && !select)
 			{
-				Accepted?.Invoke(this, new PlayerIndexEventArgs(playerIndex));
+				Accepted?.Invoke(this, new PlayerIndexEventArgs(ControllingPlayer ?? PlayerIndex.One));
 				ExitScreen();
 			}
-			else if (menuCancel.Evaluate(input, ControllingPlayer, out playerIndex))
+			else if (cancelDown && !cancel)
 			{
-				Cancelled?.Invoke(this, new PlayerIndexEventArgs(playerIndex));
+				Cancelled?.Invoke(this, new PlayerIndexEventArgs(ControllingPlayer ?? PlayerIndex.One));
 				ExitScreen();
 			}
 			else
 				BackButton.HandleInput(input);
+			selectDown = select;
+			cancelDown = cancel;
 		}
 
 		#endregion

@@ -18,6 +18,7 @@ namespace DevTools
         private readonly LevelEditorLoaderScreen Editor;
         private KeyboardState LastKeys;
         private int EditorLevel = 1;
+        private string LoadError = "";
 
         public ToolGame(GameScreen screen)
         {
@@ -49,17 +50,38 @@ namespace DevTools
                 if (Pressed(keys, Keys.Tab)) SelectMode = !SelectMode;
                 if (Pressed(keys, Keys.N)) Editor.NewGameFiledLevel(8, 16);
                 if (Pressed(keys, Keys.S)) Editor.SaveGameFiledLevel(EditorLevel);
-                if (Pressed(keys, Keys.L)) Editor.LoadGameFiledLevel(EditorLevel);
+                if (Pressed(keys, Keys.L)) Load();
                 if (Pressed(keys, Keys.PageUp)) Editor.SetGameLevel(++EditorLevel);
                 if (Pressed(keys, Keys.PageDown) && EditorLevel > 1) Editor.SetGameLevel(--EditorLevel);
                 // Each new or loaded level comes with fresh editor input: the window's choices are
                 // handed on every frame, so they hold for whichever level is shown.
                 Editor.SetActiveObject(Active);
                 Editor.SetSelectObject(SelectMode);
-                Window.Title = string.Format("editor: level {0}, {1}{2}", EditorLevel, Active, SelectMode ? ", select" : "");
+                Window.Title = string.Format("editor: level {0}, {1}{2}{3}", EditorLevel, Active, SelectMode ? ", select" : "", LoadError);
             }
             LastKeys = keys;
             base.Update(gameTime);
+        }
+
+        /// <summary>
+        /// A level number with no file: the editor goes on with the level it had, and the title
+        /// tells why.
+        /// </summary>
+        private void Load()
+        {
+            try
+            {
+                Editor.LoadGameFiledLevel(EditorLevel);
+                LoadError = "";
+            }
+            catch (FieldAccessException e)
+            {
+                // The loader sent the level it had off (ExitScreen) before the new one failed; it
+                // comes back.
+                Editor.GameScreen.SetScreenStateActive();
+                Editor.GameScreen.StartWorldApperance();
+                LoadError = " - " + e.Message;
+            }
         }
 
         private static readonly ActiveObject[] EditorObjects =

@@ -191,6 +191,40 @@ namespace Tests
         }
 
         [Fact]
+        public void InfoShowsTheVersionAndBackReturnsToTheMainMenu()
+        {
+            GameScreen screen = FromMainMenu<InfoScreen>("info");
+            TestGame.Run(m => Assert.Equal("v 1.9", TestGame.Find(screen, "version").Text));
+            TestGame.Click(screen, "back");
+            TestGame.Until(m => m.GetTopScreen() is MainMenuScreen menu && menu.ScreenState == ScreenState.Active
+                && !m.GetScreens().OfType<InfoScreen>().Any());
+        }
+
+        /// <summary>
+        /// For a new player Play goes straight into level 1, which opens with the intro story;
+        /// Enter, on its release, moves it on once a picture has shown half a second, and closes
+        /// it on the last one.
+        /// </summary>
+        [Fact]
+        public void TheIntroStoryComesOnceOverTheFirstLevelAndEnterClosesIt()
+        {
+            Progress(1);
+            TestGame.MainMenu();
+            GameScreen menu = null;
+            TestGame.Run(m => menu = m.GetTopScreen());
+            TestGame.Click(menu, "play");
+            GameScreen story = null;
+            TestGame.Until(m => (story = m.GetTopScreen()).GetType().Name == "StoryScreen");
+            TestGame.Until(m =>
+            {
+                story.HandleInput(new GameTime(), TestGame.Release(Keys.Enter));
+                return !m.GetScreens().Contains(story) && Level(m, 1) != null;
+            });
+            TestGame.Frames(60);
+            TestGame.Run(m => Assert.DoesNotContain(m.GetScreens(), s => s.GetType().Name == "StoryScreen"));
+        }
+
+        [Fact]
         public void AUserFileOfAnOlderVersionLoads()
         {
             // Version 4 came before the gamepad-rotation and touch-thumb settings at the end.

@@ -164,11 +164,18 @@ namespace Tests
         {
             Run(m =>
             {
-                var gui = (MyGUI.Form)typeof(GameScreen).GetField("GUIManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
-                MyGUI.Control control = Find(gui, name);
+                MyGUI.Control control = Find(screen, name);
                 Raise(control, "onMouseEnter");
                 typeof(MyGUI.Control).GetMethod("Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, null);
             });
+        }
+
+        /// <summary>
+        /// The named control of the screen's GUI.
+        /// </summary>
+        public static MyGUI.Control Find(GameScreen screen, string name)
+        {
+            return Find((MyGUI.Form)typeof(GameScreen).GetField("GUIManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen), name);
         }
 
         private static MyGUI.Control Find(MyGUI.Form form, string name)

@@ -239,10 +239,15 @@ public class BackgroundAnimation
             }
         }
 
-        // This sort runs once here. Update never reorders the list, and the Alpha and Speed lists
-        // are not reordered with it; they stay matched by index only because every particle starts
-        // with the same direction and alpha state.
-        this.Objects3D.Sort(new Comparison<MainComponents.Graphic3D.BaseObject3D>(this.CompareDistToCam));
+        // This sort runs once here. Update never reorders the list. The Alpha, Speed and AlphaSpeed
+        // lists are reordered with it, and the direction and alpha state lists start equal for every
+        // particle, so all stay matched by index.
+        List<int> order = Enumerable.Range(0, this.Objects3D.Count).ToList();
+        order.Sort((x, y) => this.CompareDistToCam(this.Objects3D[x], this.Objects3D[y]));
+        this.Objects3D = order.Select(j => this.Objects3D[j]).ToList();
+        this.Alpha = order.Select(j => this.Alpha[j]).ToList();
+        this.Speed = order.Select(j => this.Speed[j]).ToList();
+        this.AlphaSpeed = order.Select(j => this.AlphaSpeed[j]).ToList();
 
         this.LoadingObj = new MainComponents.Graphic3D.CubeTower(new Microsoft.Xna.Framework.Vector3(this.MyCamera.Cols / 2f * 1,
             0 * 1, this.MyCamera.Rows / 2f * 1) * (float)MainComponents.Settings.WorldScale, new Microsoft.Xna.Framework.Color(255, 0, 0, 255),

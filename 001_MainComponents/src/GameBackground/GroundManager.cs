@@ -253,8 +253,8 @@ namespace GameBackground
         }
 
         /// <summary>
-        /// Drops each cube from -1 back to its start height. It only returns true when ElapsedTime
-        /// exceeds the duration, and nothing shown ever changes ElapsedTime.
+        /// Drops each cube from -1 back to its start height. It only returns true when ElapsedTime,
+        /// set from t on each call, reaches the duration.
         /// </summary>
         public bool UpdateFinalAnimation(float t)
         {
@@ -294,7 +294,8 @@ namespace GameBackground
                     }
                 }
             }
-            if (this.ElapsedTime > animDuration)
+            this.ElapsedTime = t;
+            if (this.ElapsedTime >= animDuration)
             {
                 return true;
             }

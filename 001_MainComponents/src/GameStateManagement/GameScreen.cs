@@ -377,10 +377,13 @@ namespace GameStateManagement
                 ScreenState = ScreenState.TransitionOn;
             else
             {
-                ScreenState = ScreenState.Active;
                 // This branch is reached on every Update while the screen stays fully on, so
-                // handlers run each frame rather than once.
-                OnTransitionOnDone?.Invoke(this, EventArgs.Empty);
+                // the event is raised only when the state changes to Active.
+                if (ScreenState != ScreenState.Active)
+                {
+                    ScreenState = ScreenState.Active;
+                    OnTransitionOnDone?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 

@@ -64,8 +64,8 @@ namespace Input
             // The arrow is drawn shorter than the distance it spans, so its tip stops before the
             // target.
             AttackArrow.ReduceLenght = 0.75f;
-            // The pool holds 500 route markers, and Draw uses one per route cell, so a route may
-            // not be longer than 500 cells.
+            // The pool holds 500 route markers, and Draw uses one per route cell, so only the
+            // first 500 cells of a route get a marker.
             StartTowerPlaneAll = new PlaneActive[500];
             Vector3 Size = new Vector3(0.5f, 1, 0.5f) * Settings.WorldScale;
             for (int i = 0; i < StartTowerPlaneAll.Length; i++)
@@ -766,7 +766,7 @@ namespace Input
                 
                 if (SelectedObject != null)
                 {
-                    for(int i = 0; i < Path.Count; i++)
+                    for(int i = 0; i < Path.Count && i < StartTowerPlaneAll.Length; i++)
                     {
                         // Markers sit on the grid scaled by WorldScale, raised 10 units so they
                         // show above the ground; the Y of the cell vector is zeroed out.

@@ -532,7 +532,7 @@ namespace MainComponents
 
         /// <summary>
         /// Mirror of the rise animation: sinks each piece from rest height toward Zinit. X/Z are
-        /// read from the piece's current position, so the offset is added again on every call.
+        /// taken from Center plus the piece's offset, as in the rise animation.
         /// </summary>
         public virtual bool UpdateFinalAnimation(float t)
         {
@@ -547,7 +547,7 @@ namespace MainComponents
             for (int i = 0; i < Geometry3D.Count; i++)
             {
                 float y = Easing.InSine(t, (Center.Y / Scale), Zinit - (Center.Y / Scale), 1);
-                Geometry3D[i].Position = new Vector3(Geometry3D[i].Position.X, y * Scale, Geometry3D[i].Position.Z);
+                Geometry3D[i].Position = new Vector3(Center.X, y * Scale, Center.Z);
                 Geometry3D[i].Position += Geometry3DPosOffset[i];
 
             }

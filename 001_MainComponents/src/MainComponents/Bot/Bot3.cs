@@ -261,11 +261,12 @@ namespace MainComponents.Bot {
         /// </summary>
         public class GameApproximation {
             /// <summary>
-            /// Static: path lengths are worked out once and shared by all instances, whatever map a
-            /// later World holds.
+            /// Static: path lengths are shared by all instances and worked out again when the World
+            /// or its number of towers changes.
             /// </summary>
             private static int[,] TowersPathLength;
             private static int MaxPathLength;
+            private static World PathWorld;
             private List<GameObj> GameObjects;
             private MMNode Node;
 
@@ -412,8 +413,9 @@ namespace MainComponents.Bot {
 
             public GameApproximation(World game_world) {
                 // MaxPathLength still 0 means the static path matrix has not been built yet.
-                if (MaxPathLength == 0) {
+                if (MaxPathLength == 0 || PathWorld != game_world || TowersPathLength.GetLength(0) != game_world.TowersNum) {
                     MaxPathLength = 0;
+                    PathWorld = game_world;
                     TowersPathLength = new int[game_world.TowersNum, game_world.TowersNum];
                     for (int i = 0; i < game_world.TowersNum; i++) {
                         for (int j = i + 1; j < game_world.TowersNum; j++) {

@@ -58,6 +58,12 @@ namespace MainComponents.Bot
             TowersManager = game_world.ObjectsManager;
             Towers = TowersManager.Towers;
             ProjectilesManager = game_world.ProjectilesManager;
+            if (towers_used_in_attack != null)
+            {
+                affected_ways1 = null;
+                obstacles_number = 1;
+                Init();
+            }
         }
 
         /// <summary>
@@ -342,6 +348,8 @@ namespace MainComponents.Bot
                         maximal_helping = false;
                         for (int k = 0; k < way_list_ordered_different_teams.Count; k++)
                         {
+                            if (way_list_different_teams.Contains(way_list_ordered_different_teams[k]))
+                                continue;
                             float helping = 2;
                             if (Towers[way_list_ordered_different_teams[k].start_ind].Type == ObjectType.MagicTower)
                                 helping = 3;
@@ -409,6 +417,7 @@ namespace MainComponents.Bot
             // found through attack_group_index.
             List<TowerToAttack> best_tower_to_attack_ordered = best_tower_to_attack.OrderByDescending(x => x.score).ToList();
 
+            Array.Clear(towers_used_in_attack, 0, towers_used_in_attack.Length);
             int bestTowerToAttackCount = 0;
             for (int z = 0; z < best_tower_to_attack_ordered.Count; z++)
             {
@@ -421,6 +430,8 @@ namespace MainComponents.Bot
                 int[] asteroids_availability = AsteroidAvailability(Team);
                 for (int k = 0; k < attack_group.Count; k++)
                 {
+                    if (towers_used_in_attack[attack_group[k].start_ind] == 1)
+                        continue;
                     used_towers[k] = 1;
                     // A score of 0 means the attacker sends all its energy, and any other score
                     // means it sends half. UpdateBot sets every score to 1, so the half branch is
@@ -489,7 +500,7 @@ namespace MainComponents.Bot
                         // before this round's sends. An attacker at or below Level × 6 before
                         // sending gets help from the richest own tower that did not attack this
                         // round.
-                        if (Towers[start_ind].Energy <= Towers[start_ind].Level * 6)
+                        if (used_towers[k] == 1 && Towers[start_ind].Energy <= Towers[start_ind].Level * 6)
                         {
                             List<AttackTower> teamReinforce = new List<AttackTower>();
                             for (int l = 0; l < own_towers.Count; l++)

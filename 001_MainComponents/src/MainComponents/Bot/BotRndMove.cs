@@ -38,9 +38,8 @@ namespace MainComponents.Bot
 
         private void OnProjectileDestruction(object sender, ProjectileManagerArgs event_args)
         {
-            // Only projectiles whose Team equals the brain's ID count, so Team and Brain.ID must
-            // match.
-            if (event_args.Projectile is ProjectileFreeMove && (event_args.Projectile as ProjectileFreeMove).Team == Brain.ID)
+            // Only projectiles whose Team equals this bot's Team count.
+            if (event_args.Projectile is ProjectileFreeMove && (event_args.Projectile as ProjectileFreeMove).Team == Team)
             {
                 Brain.IsDead = true;
             }

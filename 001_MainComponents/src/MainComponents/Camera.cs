@@ -211,9 +211,9 @@ namespace MainComponents
 
             Matrix mp = View * Projection * M;
             // Only the third column of M holds the point, so column 3 of the product is the
-            // clip-space point. X and Y are divided by M33 (the w row), and the third value is w
+            // clip-space point. X and Y are divided by M43 (the w row), and the third value is M33
             // over M43.
-            return new Vector3(mp.M13 / mp.M33, mp.M23 / mp.M33, (mp.M33) / mp.M43);
+            return new Vector3(mp.M13 / mp.M43, mp.M23 / mp.M43, (mp.M33) / mp.M43);
         }
 
         private void SetProjection()

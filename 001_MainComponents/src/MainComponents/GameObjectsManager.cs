@@ -380,6 +380,7 @@ namespace MainComponents
                 {
                     ActiveObstaclesOnly.Remove(obj);
                     ObstaclesOnly.Remove(obj);
+                    HolesOnly.Remove(obj);
                     Map.RemoveObject(obj.GridPosition);
                     return obj;
                 }
@@ -492,6 +493,9 @@ namespace MainComponents
                 ObstaclesOnly.Remove(game_object);
                 WallsOnly.Remove(game_object);
                 CheckPointsOnly.Remove(game_object);
+                ActiveObstaclesOnly.Remove(game_object);
+                HolesOnly.Remove(game_object);
+                BossOnly.Remove(game_object);
                 Map.DeleteCellContent(cell);
                 game_object.Die();
                 return true;
@@ -932,9 +936,9 @@ namespace MainComponents
                                 {
                                     if (status[v] != 1)
                                     {
-                                        // The next node is picked by its edge cost from the node
-                                        // just visited, not by its accumulated distance.
-                                        float tempvalue = PathMatrix[r, v];
+                                        // The next node is picked by its accumulated distance
+                                        // from the source.
+                                        float tempvalue = distance[v];
                                         if (tempvalue < minvalue)
                                         {
                                             minvalue = tempvalue;

@@ -26,6 +26,7 @@ namespace MainComponents.Graphic3D
         private static int[] VertexIndexUnityCubeTextured2 = null;
         private static int[] VertexIndexUnityPlaneTextured = null;
         private static int[] VertexIndexUnityPlaneTexturedBillboards = null;
+        private static Dictionary<Vector3, int[]> VertexIndexUnityPlaneBillboardTextured = new Dictionary<Vector3, int[]>();
 
         private static int[] VertexIndexTowerCubeTextured = null;
         private static int[] VertexIndexTowerIcosphereTextured = null;
@@ -262,25 +263,26 @@ namespace MainComponents.Graphic3D
 
         public static void CreateUnityPlaneBillboardTextured(Vector3 pos, out int start_index, out int primitives_number, out Vector3 min, out Vector3 max)
         {
-            // This shares its cache field with CreateUnityPlaneTextured. The position is used only
-            // when that field is still null; otherwise the range already stored there is returned
-            // and pos has no effect.
-            if (VertexIndexUnityPlaneTextured == null)
+            // One plane is cached per position. The plane for pos is built only the first time
+            // that position is requested; later calls with the same pos return the stored range.
+            int[] indices;
+            if (!VertexIndexUnityPlaneBillboardTextured.TryGetValue(pos, out indices))
             {
-                VertexIndexUnityPlaneTextured = new int[2];
+                indices = new int[2];
 
                 // The plane is built at pos, so its vertices and the bounds returned for it
                 // include that offset.
                 BuildPlaneTextured(pos, out start_index, out primitives_number);
 
-                VertexIndexUnityPlaneTextured[0] = start_index;
-                VertexIndexUnityPlaneTextured[1] = primitives_number;
+                indices[0] = start_index;
+                indices[1] = primitives_number;
+                VertexIndexUnityPlaneBillboardTextured[pos] = indices;
 
                 UpdateVertexBuffer();
             }
 
-            start_index = VertexIndexUnityPlaneTextured[0];
-            primitives_number = VertexIndexUnityPlaneTextured[1];
+            start_index = indices[0];
+            primitives_number = indices[1];
 
             GetBoundingBox(start_index, primitives_number, out min, out max);
         }

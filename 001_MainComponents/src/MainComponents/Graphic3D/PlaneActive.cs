@@ -55,8 +55,7 @@ namespace MainComponents.Graphic3D
                 // Directional light is always off here, unlike PlaneFree, so the plane keeps a
                 // flat colour.
                 effect.Parameters["DirectionalLightEnabled"].SetValue(false);
-                // With no texture, TextureEnabled is left as the previous object set it on the
-                // shared effect.
+                // With no texture, TextureEnabled is switched off on the shared effect.
                 if (this.Texture != null)
                 {
                     effect.Parameters["TextureEnabled"].SetValue(true);
@@ -67,6 +66,10 @@ namespace MainComponents.Graphic3D
                     effect.Parameters["TextureColor"].SetValue(this.ColorV4);
 
                     effect.Parameters["Texture"].SetValue(this.Texture);
+                }
+                else
+                {
+                    effect.Parameters["TextureEnabled"].SetValue(false);
                 }
                 effect.Parameters["Texture2Enabled"].SetValue(false);
                 effect.Parameters["Texture3Enabled"].SetValue(false);

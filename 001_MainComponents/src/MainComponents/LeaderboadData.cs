@@ -1,8 +1,7 @@
 namespace MainComponents
 {
 	/// <summary>
-	/// Leaderboard record written as JSON by hand; string values are inserted without escaping, so
-	/// quotes in a name break the output.
+	/// Leaderboard record written as JSON by hand; quotes and backslashes in string values are escaped.
 	/// </summary>
 	public class LeaderboadData
 	{
@@ -25,7 +24,12 @@ namespace MainComponents
 		public string ToString()
 		{
 			return string.Format("\"userid\": \"{0}\", \"name\": \"{1}\", \"time\": {2}, \"score\": {3}, \"scoretime\": {4}, \"maxlevel\": {5}, \"checkpoints\": {6}, \"platform\": \"{7}\"",
-				userid, name, time, score, scoretime, maxlevel, checkpoints, platform);
+				Escape(userid), Escape(name), time, score, scoretime, maxlevel, checkpoints, Escape(platform));
+		}
+
+		private static string Escape(string s)
+		{
+			return s == null ? s : s.Replace("\\", "\\\\").Replace("\"", "\\\"");
 		}
 
 		public string ToJson()

@@ -205,7 +205,10 @@ namespace MainComponents
         public bool DeleteCellContent(Cell cell)
         {
             if (IsCellExist(cell) && IsCellOccupied(cell))
+            {
+                GameObjectsList.Remove(GameObjects[cell.Y][cell.X]);
                 GameObjects[cell.Y][cell.X] = null;
+            }
             else
                 return false;
             return true;
@@ -486,6 +489,7 @@ namespace MainComponents
                     }
                     else
                     {
+                        NonFreeCells[index] = 0;
                         // Adges (default)
                         // By default, we have everywhere the transition to any cardinal point
                         // To the blocked point we define in the Shortest Path
@@ -548,9 +552,9 @@ namespace MainComponents
             sptSet[u] = 1;
             path[u] = 0;
             dist[u] = 0;
-            // The loop ends only when every vertex is marked. Unreachable free vertices keep the
-            // 2^29 - 1 distance, so none is picked; the loop then spins without end unless all are
-            // reachable.
+            // The loop ends when every vertex is marked. Unreachable free vertices keep the
+            // 2^29 - 1 distance, so none is picked; the loop then stops when no vertex is
+            // selected.
             while (sptSet.Sum() != N)
             {
                 int min = 536870911;
@@ -583,6 +587,8 @@ namespace MainComponents
                         }
                     }
                 }
+                else
+                    break;
             }
             int end = vertex2;
             List<int> index_path = new List<int>();

@@ -276,6 +276,7 @@ namespace MainComponents
 
 			if (!IsActive)
 			{
+				IsAttackActive = false;
 				return;
 			}
 

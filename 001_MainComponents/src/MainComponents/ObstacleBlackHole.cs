@@ -37,8 +37,8 @@ namespace MainComponents
             // Number of attack ticks that fall within one cell crossing, using a frame of 33 ms.
             float delay_ms = ProjectileBase.TimeBetweenCells / this.AttackEachFrame / (33);
 
-            // Static case: no timer and a single team, so ownership never changes.
-            if (ActivityTimer == 0 && this.TeamAll.Length < 2)
+            // Static case: no timer or a single team, so ownership never changes.
+            if (ActivityTimer == 0 || this.TeamAll.Length < 2)
             { // static
                 
                 if (Team != team)
@@ -56,8 +56,8 @@ namespace MainComponents
                 float step_time = in_steps * ProjectileBase.TimeBetweenCells;
 
                 // Counts how many whole team rotations pass before the character arrives after
-                // in_steps cells.
-                int num_times = (int)Math.Floor(step_time / ActivityTimer);
+                // in_steps cells, from the start of the current rotation.
+                int num_times = (int)Math.Floor((step_time + ElapsedTime) / ActivityTimer);
 
                 // Milliseconds between arrival and the next team change, measured from the current
                 // ElapsedTime.
@@ -82,11 +82,16 @@ namespace MainComponents
 
                 }
 
+                if (current_team == team)
+                { // is BH team on arrival, so no damage
+                    return 0;
+                }
+
                 // This caps ms_left at exactly TimeBetweenCells.
                 ms_left = ms_left - (ms_left - ProjectileBase.TimeBetweenCells);
 
                 // Converts the capped time into attack ticks at 30 frames per second.
-                float damage = (float)(ms_left / (1f / 30f) / this.AttackEachFrame);
+                float damage = (float)(ms_left / (1000f / 30f) / this.AttackEachFrame);
                 return damage;
             }
 

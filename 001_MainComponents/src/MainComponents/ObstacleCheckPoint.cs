@@ -197,7 +197,7 @@ namespace MainComponents
         }
         protected override void AttackAction(ProjectileBase projectile)
         {
-            if (IsChecked(projectile.Team))
+            if (IsChecked(projectile.Team) || projectile.Team >= _is_checked.Length)
             {
                 return;
             }

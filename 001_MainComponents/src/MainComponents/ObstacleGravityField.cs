@@ -62,9 +62,9 @@ namespace MainComponents
         }
         public override float GetStepsToPass(float in_steps, int team)
         {
-            // With no timer and a single team, ownership never changes, so the answer is fixed: 5
+            // With no timer or a single team, ownership never changes, so the answer is fixed: 5
             // steps for a foreign team, 1 for the owner.
-            if(ActivityTimer == 0 && TeamAll.Length < 2)
+            if(ActivityTimer == 0 || TeamAll.Length < 2)
             {
                 if(Team != team)
                 {
@@ -78,7 +78,7 @@ namespace MainComponents
             // Converts the arrival delay into time, then finds which ownership period the
             // projectile enters and how much of that period is left.
             float in_time = in_steps * ProjectileBase.TimeBetweenCells;
-            int period_num = (int)Math.Floor(in_time / ActivityTimer);
+            int period_num = (int)Math.Floor((in_time + ElapsedTime) / ActivityTimer);
             // Time left in the entered period: the end of period period_num, measured from now
             // (ElapsedTime into the current period), minus the arrival time.
             float time_reminder = period_num * ActivityTimer - ElapsedTime + ActivityTimer - in_time;

@@ -42,6 +42,7 @@ namespace MainComponents
         {
             Type = ObjectType.Laser1D;
             LoadStates(reader);
+            State = StateAll[StateIndex];
             WorldRows = world_rows;
             WorldCols = world_cols;
             InitActiveZone();

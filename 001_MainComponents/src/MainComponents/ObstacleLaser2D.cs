@@ -59,9 +59,10 @@ namespace MainComponents
             Cell cell = new();
             ActiveZoneAll = new List<List<Cell>>();
             ActiveZoneDirectionAll = new List<List<Cell>>();
-            // Precomputes five square rings around the obstacle; ring j is the border of a
-            // (2j+1)x(2j+1) block, so rings hold 1, 8, 16, 24 and 32 cells.
-            for (int j = 0; j < 5; j++)
+            // Precomputes at least five square rings around the obstacle, and one per step of
+            // RadiusMax; ring j is the border of a (2j+1)x(2j+1) block, so rings hold 1, 8, 16, 24,
+            // 32 and more cells.
+            for (int j = 0; j < System.Math.Max(5, RadiusMax); j++)
             {
                 List<Cell> cells = new();
                 List<Cell> cells_direction = new();
@@ -190,8 +191,7 @@ namespace MainComponents
             ActiveZoneIndex = 0;
             ActiveZone = ActiveZoneAll[0];
             ActiveZoneDirection = ActiveZoneDirectionAll[0];
-            // Reads ActiveZoneAll[i] for i up to RadiusMax - 1, and only five rings are built, so
-            // RadiusMax above 5 would index past the list.
+            // Reads ActiveZoneAll[i] for i up to RadiusMax - 1; at least RadiusMax rings are built.
             for (int i = 1; i < RadiusMax; i++)
             {
                 // Ring i is selected once Radius passes the halfway point to it. With WorldScale

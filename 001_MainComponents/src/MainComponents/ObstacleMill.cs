@@ -229,6 +229,8 @@ namespace MainComponents {
                 Center = Path[CurrentPathIndex].V3 * Scale;
                 if (CurrentPathIndex + PathDirection >= Path.Count)
                     PathDirection = -1;
+                if (Path.Count == 1)
+                    PathDirection = 0;
                 CenterNext = PathScaled[CurrentPathIndex + PathDirection];
                 UpdateDirection();
             }

@@ -204,6 +204,7 @@ namespace MainComponents
             // InitPathIndex.
             Center = PathScaled[CurrentPathIndex]; 
             if (CurrentPathIndex + PathDirection >= Path.Count) PathDirection = -1;
+            if (Path.Count == 1) PathDirection = 0;
             CenterNext = PathScaled[CurrentPathIndex + PathDirection];
             UpdateDirection();
         }

@@ -89,6 +89,7 @@ namespace MainComponents
             if (Path != null) {
                 Center = Path[CurrentPathIndex].V3 * Scale;
                 if (CurrentPathIndex + PathDirection >= Path.Count) PathDirection = -1;
+                if (Path.Count == 1) PathDirection = 0;
                 CenterNext = PathScaled[CurrentPathIndex + PathDirection];
                 UpdateDirection();
             }
@@ -187,6 +188,7 @@ namespace MainComponents
             if (Path != null) {
                 Center = PathScaled[CurrentPathIndex];
                 if (CurrentPathIndex + PathDirection >= Path.Count) PathDirection = -1;
+                if (Path.Count == 1) PathDirection = 0;
                 CenterNext = PathScaled[CurrentPathIndex + PathDirection];
                 UpdateDirection();
             }

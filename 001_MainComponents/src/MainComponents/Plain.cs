@@ -24,7 +24,7 @@ namespace MainComponents
         private VertexBuffer CubeVertexBuffer;
 
         public Vector3 Position { get { return _position; } private set { _position = value; } }
-        public Color Color { get { return _color; } set { _color = value; } }
+        public Color Color { get { return _color; } set { _color = value; RebuildVertices(Vector3.Zero); } }
 
         private List<VertexPositionColor> Vertices = new List<VertexPositionColor>();
 
@@ -95,8 +95,18 @@ namespace MainComponents
 
         public void SetTrasnaltion(Vector3 translation)
         {
+            Vector3 offset = translation - Position;
             Position = translation;
             UpdatePosition();
+            RebuildVertices(offset);
+        }
+
+        private void RebuildVertices(Vector3 offset)
+        {
+            if (CubeVertexBuffer == null) return;
+            for (int i = 0; i < Vertices.Count; i++)
+                Vertices[i] = new VertexPositionColor(Vertices[i].Position + offset, Color);
+            CubeVertexBuffer.SetData(Vertices.ToArray());
         }
 
         public void Draw(BasicEffect effect)

@@ -210,7 +210,7 @@ namespace MainComponents
             EnergyInitialized = false;
             State = ActiveObjectState.Appearing;
            
-            Speed = start_tower.ProjectileSpeed;
+            Speed = start_tower != null ? start_tower.ProjectileSpeed : Speed;
             EnergyInitialized = true;
 
             CanCollide = false;
@@ -1030,9 +1030,8 @@ namespace MainComponents
                 }
             }
             PassedDistance += Vector3.Distance(CenterPrev, Center);
-            // The cell is taken from X and Y here, while AddShift uses X and Z. The two methods
-            // therefore map positions onto the grid by different axes.
-            Cell c = new Cell((int)Math.Floor((float)(Center.X / Scale)), (int)Math.Floor((float)(Center.Y / Scale)));
+            // The cell is taken from X and Z here, the same axes AddShift uses.
+            Cell c = new Cell((int)Math.Floor((float)(Center.X / Scale)), (int)Math.Floor((float)(Center.Z / Scale)));
             if (GridPosition != c)
             {
                 GridPositionPrevious = GridPosition;

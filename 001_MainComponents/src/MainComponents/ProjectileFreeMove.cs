@@ -58,6 +58,8 @@ namespace MainComponents
             ColorInd = 0;
             Inertia = 0.1f;
             Acceleration = 0.1f;
+            SpeedK = 0;
+            MovePrev = Vector3.Zero;
             Speed = 2.2f;
             // In milliseconds, compared against ElapsedTime in UpdateApperingState.
             AppearingTime = 1000;

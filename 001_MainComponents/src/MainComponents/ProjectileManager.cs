@@ -7,8 +7,6 @@ namespace MainComponents
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;
 
-    using XnaPoint = Microsoft.Xna.Framework.Point;
-
     /// <summary>
     /// The ProjectileManager is a class designed to control the behavior of projectiles within the game environment.
     /// </summary>
@@ -767,7 +765,7 @@ namespace MainComponents
         private void CollisionDetection()
         {
             // Collision Cell Detective
-            List<XnaPoint> collisison_checked = new List<XnaPoint>();
+            List<(ProjectileBase, ProjectileBase)> collisison_checked = new List<(ProjectileBase, ProjectileBase)>();
             // Candidates come only from the 3×3 cells around each projectile, which keeps the
             // check local instead of testing every pair.
             foreach (ProjectileBase projectile in this.ActiveCollidableProjectiles)
@@ -823,14 +821,11 @@ namespace MainComponents
                 // Collision detection between animated projectiles of cell neighbourhood
                 foreach (ProjectileBase candidate in possible_collisons)
                 {
-                    // The pair key is ordered as (smaller ID, larger ID), so (a, b) and (b, a)
-                    // give the same key.
-                    XnaPoint projectile_couple = new XnaPoint(
-                        Math.Min(projectile.ID, candidate.ID),
-                        Math.Max(projectile.ID, candidate.ID));
-
-                    if (!collisison_checked.Contains(projectile_couple))
+                    // A pair met the other way round, as (candidate, projectile), is already resolved.
+                    // Straight projectiles all keep ID 0, so the pair is kept by the objects.
+                    if (!collisison_checked.Contains((candidate, projectile)))
                     {
+                        collisison_checked.Add((projectile, candidate));
                         this.Collision(projectile, candidate);
                     }
                 }

@@ -32,7 +32,7 @@ namespace MainComponents
         /// An array of strings representing the colors of each team in string format.
         /// </summary>
         public static string[] TeamColorsString = new string[] {
-            "Gray", "Red", "Green", "Blue", "Yellow"
+            "Gray", "Blue", "Red", "Green", "Yellow"
         };
 
         /// <summary>

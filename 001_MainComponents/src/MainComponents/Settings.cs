@@ -332,7 +332,7 @@ namespace MainComponents
 
         public void SetDifficultyEasy(bool easy)
         {
-            if (easy && Difficulty == 0)
+            if (easy)
             {
                 Difficulty = 1;
                 SettingsUser ls = Load(GetSettingsFilename(Filename + Difficulty.ToString()));

@@ -384,6 +384,7 @@ namespace MainComponents
                 if (TeamOld != Team)
                 {
                     State = TowerState.TeamChange;
+                    ElapsedTime = 0;
                 }
             }
         }

@@ -9,8 +9,8 @@ namespace MainComponents
     class TowerMagic : TowerOrdinary
     {
         /// <summary>
-        /// Static and shared by all magic towers, indexed by team; every new magic tower replaces
-        /// the array, resetting all teams' reserves.
+        /// Static and shared by all magic towers, indexed by team; each loaded level starts it afresh,
+        /// and towers built, cloned or loaded later keep it.
         /// </summary>
         public static int[] EnergyMagic;
 
@@ -36,7 +36,8 @@ namespace MainComponents
 		{
 			EnergyStepMagic = 1;
 			ElapsedTimeMagic = 0;
-			EnergyMagic = new int[Settings.MaxTeamsNumber];
+			if (EnergyMagic == null || EnergyMagic.Length != Settings.MaxTeamsNumber)
+				EnergyMagic = new int[Settings.MaxTeamsNumber];
 		}
 
 		public override string GetObjectName()

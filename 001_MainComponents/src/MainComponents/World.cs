@@ -102,6 +102,7 @@ namespace MainComponents
         /// </summary>
         public World(int level, bool load_object_in_update = true, bool from_cache = true) : this()
         {
+            TowerMagic.EnergyMagic = new int[Settings.MaxTeamsNumber];
             Stream fs = null;
             if (from_cache)
                 Reader = XmlReader.Create(new StringReader(Settings.LevelData[level - 1]));

@@ -515,13 +515,15 @@ namespace MainComponents
         //----------------------------------------------------------------------------------
         public bool RemoveObject(Cell cell)
         {
-            // When the removed object had meshes, they leave physics. When a hole or mover had
-            // none, a solid ground box is restored in its cell. The result is true only in the
-            // first case.
+            // When the removed object had meshes, they leave physics. When a hole or mover is
+            // removed, a solid ground box is restored in its cell. The result is true only when
+            // the object had meshes.
             BaseObject obj = GameObjectsManager.RemoveObject(cell);
             if (obj != null && obj.Geometry3D != null && obj.Geometry3D.Count > 0)
             {
                 PhysicalSpace.RemoveObjects(obj.Geometry3D);
+                if (obj is ObstacleHole || obj is ObstacleMover)
+                    PhysicalSpace.AddBox(GameObjectsManager.Ground.GetCube(obj.GridPosition));
                 return true;
             }
             else if (obj is ObstacleHole || obj is ObstacleMover)
@@ -1295,6 +1297,10 @@ namespace MainComponents
                         if (add == 1) return true;
                         add++;
                     }
+                    else if (Reader.Name == "Tower")
+                        AddTower(Reader);
+                    else if (Reader.Name == "Boss")
+                        AddBoss(Reader);
                 }
             }
             Reader.Close();

@@ -65,8 +65,7 @@ namespace Managers
         }
 
         /// <summary>
-        /// Sets the music volume; MediaPlayer plays values above 1 (the callers' fade-in passes
-        /// milliseconds) at full volume.
+        /// Sets the music volume, from 0 to 1; the callers' fade-in ramps it over one second.
         /// </summary>
         public static void SetVolume(float volume)
         {

@@ -836,7 +836,7 @@ namespace Screens
                 // at 0, is the only one that starts a track, and the fade ends once 1000 ms have
                 // passed.
                 ElapsedMusicTime += game_time.ElapsedGameTime.Milliseconds;
-                SoundManager.SetVolume((float)ElapsedMusicTime);
+                SoundManager.SetVolume((float)Math.Min(1.0, ElapsedMusicTime / 1000.0));
 
                 if (ElapsedMusicTime >= 1000)
                     FadeInMusic = false;

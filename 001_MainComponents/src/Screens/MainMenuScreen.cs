@@ -373,7 +373,7 @@ namespace Screens
                 }
 
                 ElapsedMusicTime = ElapsedMusicTime + game_time.ElapsedGameTime.Milliseconds;
-                SoundManager.SetVolume((float)ElapsedMusicTime);
+                SoundManager.SetVolume((float)Math.Min(1.0, ElapsedMusicTime / 1000.0));
                 // The fade-in ends once one second (1000 ms) has been accumulated.
                 if (ElapsedMusicTime >= 1000)
                 {

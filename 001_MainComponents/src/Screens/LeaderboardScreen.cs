@@ -236,7 +236,7 @@ namespace Screens
                 else
                 {
                     ParseLeaderBoard(LeaderboardData);
-                    this.ShowLeaderboard = true;
+                    this.ShowLeaderboard = !this.CantLoadLeaderboard;
                 }
 
                 this.GotLeaderboard = false;
@@ -268,7 +268,19 @@ namespace Screens
             this.TopIcons.Add(GraphicManager.DeathIcon);
 
             // parse leaderbaord
-            var leaderboard_list = System.Text.Json.JsonSerializer.Deserialize<List<MainComponents.LeaderboadData>>(leaderboard_data);
+            List<MainComponents.LeaderboadData> leaderboard_list = null;
+            try
+            {
+                leaderboard_list = System.Text.Json.JsonSerializer.Deserialize<List<MainComponents.LeaderboadData>>(leaderboard_data);
+            }
+            catch (System.Text.Json.JsonException)
+            {
+            }
+            if (leaderboard_list == null)
+            {
+                this.CantLoadLeaderboard = true;
+                return;
+            }
             this.Title = "";
             // The legend counts toward the limit, so at most 9 ranked entries appear before the
             // player's own row.

@@ -181,8 +181,8 @@ namespace Screens
 			
 			MainComponents.Settings.UserSettings.Save();
 
-			// Fails if the parent is not a MainMenuScreen.
-			if(MainComponents.Settings.UserSettings.FullScreen != FullScreenInit)
+			// The mode change is passed on only when the parent is a MainMenuScreen.
+			if(MainComponents.Settings.UserSettings.FullScreen != FullScreenInit && ParentScreen is MainMenuScreen)
 			{
 				(ParentScreen as MainMenuScreen).ChangeScreenMode = true;
 			}

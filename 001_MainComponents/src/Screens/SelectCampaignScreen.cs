@@ -304,7 +304,10 @@ namespace Screens
 
         private void StartPreviewLoading()
         {
-            Preview.StartWorldDisappearance();
+            if (Preview != null)
+            {
+                Preview.StartWorldDisappearance();
+            }
             // Only one load runs at a time. If a thread is still active, Update notices the level
             // mismatch when it ends and calls this again.
             if (PreviewThread1 == null)
@@ -329,6 +332,11 @@ namespace Screens
         
         void LaunchGame()
         {
+            if (Preview == null)
+            {
+                ExitScreenAfterLoadPreview = true;
+                return;
+            }
             Preview.SpawnIsActive = true;
             Preview.DrawMenu = true;
             Preview.UseTrasitionAlphaInMenu = true;

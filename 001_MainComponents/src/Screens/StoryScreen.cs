@@ -305,6 +305,8 @@ namespace Screens
             // frame from skipping several images.
             foreach (TouchLocation touch in input.CurrentTouchState)
             {
+                if (touch.State != TouchLocationState.Pressed)
+                    continue;
                 if (ElapsedTimeDisplay > 500)
                 {
                     ElapsedTimeDisplay = DisplayTimeLimit + DisplayAlphaTime;
@@ -326,7 +328,7 @@ namespace Screens
                     SoundManager.PlayTrack("final", true);
                 }
                 ElapsedMusicTime += game_time.ElapsedGameTime.Milliseconds;
-                SoundManager.SetVolume((float)ElapsedMusicTime);
+                SoundManager.SetVolume(Math.Min(1f, (float)(ElapsedMusicTime / 1000)));
                 if (ElapsedMusicTime >= 1000)
                 {
                     FadeInMusic = false;

@@ -40,6 +40,7 @@ namespace Screens
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
             UpdateCountDown(gameTime);
+            StopCondition(default(MyGameTime));
 
 
             // The displayed number rounds the remaining seconds up, and CountdownTransition is the

@@ -204,7 +204,14 @@ namespace Utils
             float perp_project_value_4 = perp_1 * epoint2.X + perp_2 * epoint2.Y + x_perp_proj_1;
 
             // A zero product means an endpoint lies on the other line, and this counts as
-            // touching. Parallel, collinear segments also give zero here.
+            // touching. Collinear segments give zero on every side, so they are checked for
+            // overlap along d first.
+            if (perp_project_value_1 == 0 && perp_project_value_2 == 0 && perp_project_value_3 == 0 && perp_project_value_4 == 0)
+            {
+                float t_s = Vector2.Dot(spoint2 - spoint1, d);
+                float t_e = Vector2.Dot(epoint2 - spoint1, d);
+                return Math.Max(t_s, t_e) >= 0 && Math.Min(t_s, t_e) <= d.LengthSquared();
+            }
             if (perp_project_value_1 * perp_project_value_2 == 0 || perp_project_value_3 * perp_project_value_4 == 0)
             {
                 return true;
@@ -245,8 +252,22 @@ namespace Utils
             float perp_project_value_3 = perp_1 * spoint2.X + perp_2 * spoint2.Y + x_perp_proj_1;
             float perp_project_value_4 = perp_1 * epoint2.X + perp_2 * epoint2.Y + x_perp_proj_1;
 
+            // Collinear segments give zero on every side; they meet where they overlap along d.
+            if (perp_project_value_1 == 0 && perp_project_value_2 == 0 && perp_project_value_3 == 0 && perp_project_value_4 == 0)
+            {
+                float t_s = Vector2.Dot(spoint2 - spoint1, d);
+                float t_e = Vector2.Dot(epoint2 - spoint1, d);
+                u = Math.Max(0, Math.Min(t_s, t_e)) / d.LengthSquared();
+                intersection = spoint1 + u * d;
+                return Math.Max(t_s, t_e) >= 0 && Math.Min(t_s, t_e) <= d.LengthSquared();
+            }
             if (perp_project_value_1 * perp_project_value_2 == 0 || perp_project_value_3 * perp_project_value_4 == 0)
             {
+                if (perp_project_value_1 != perp_project_value_2)
+                {
+                    u = perp_project_value_1 / (perp_project_value_1 - perp_project_value_2);
+                    intersection = spoint1 + u * d;
+                }
                 return true;
             }
             if ((perp_project_value_1 * perp_project_value_2 > 0 || perp_project_value_3 * perp_project_value_4 >= 0))
@@ -255,8 +276,7 @@ namespace Utils
             }
 
             // u is the fraction along the first segment where it crosses; for example side values
-            // 2 and -6 give u = 2/8 = 0.25. On the touching path above, u and intersection stay at
-            // zero.
+            // 2 and -6 give u = 2/8 = 0.25. The touching path above sets them the same way.
             u = perp_project_value_1 / (perp_project_value_1 - perp_project_value_2);
             intersection = spoint1 + u * d;
 

@@ -93,6 +93,27 @@ namespace Tests
             });
         }
 
+        /// <summary>
+        /// V, in debug mode (the name "debugmodeon" on the leaderboard), checks every checkpoint;
+        /// it is pressed until the condition holds.
+        /// </summary>
+        private static void CheckAllCheckpoints(GameCampaignScreen game, Func<ScreenManager, bool> condition)
+        {
+            TestGame.Run(m => Settings.DebugModeIsOn = true);
+            try
+            {
+                TestGame.Until(m =>
+                {
+                    game.HandleInput(new GameTime(), TestGame.Press(Keys.V));
+                    return condition(m);
+                });
+            }
+            finally
+            {
+                TestGame.Run(m => Settings.DebugModeIsOn = false);
+            }
+        }
+
         [Fact]
         public void AnUnlockedLevelStartsALockedOneDoesNot()
         {
@@ -103,6 +124,39 @@ namespace Tests
             TestGame.Click(menu, "level3");
             TestGame.Frames(120);
             TestGame.Run(m => Assert.DoesNotContain(m.GetScreens(), s => s is GameCampaignScreen g && g.Level == 3 && g.ScreenState == ScreenState.Active));
+        }
+
+        /// <summary>
+        /// A level button clicked while the first preview still loads starts that level once its
+        /// own preview is in.
+        /// </summary>
+        [Fact]
+        public void ALevelClickedWhileTheFirstPreviewLoadsStarts()
+        {
+            Progress(3);
+            TestGame.MainMenu();
+            GameScreen menu = null;
+            TestGame.Run(m => menu = m.GetTopScreen());
+            TestGame.Click(menu, "play");
+            FieldInfo loader = typeof(SelectCampaignScreen).GetField("PreviewThread1", BindingFlags.Instance | BindingFlags.NonPublic);
+            TestGame.Until(m => (menu = m.GetTopScreen()) is SelectCampaignScreen && loader.GetValue(menu) != null);
+            TestGame.Click(menu, "level2");
+            TestGame.Until(m => Level(m, 2) != null);
+        }
+
+        /// <summary>
+        /// Level 12 holds two towers among its obstacles. Won from level 11, it is loaded object by
+        /// object behind the victory screen, and its towers with them.
+        /// </summary>
+        [Fact]
+        public void TheNextLevelAfterAWinHasItsTowers()
+        {
+            GameCampaignScreen game = Play(12, 11);
+            CheckAllCheckpoints(game, m => Level(m, 12) != null);
+            TestGame.Run(m => game = Level(m, 12));
+            TestGame.Until(m => game.LevelIsLoaded);
+            var world = (World)typeof(GameCampaignScreen).GetField("MyWorld", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game);
+            TestGame.Run(m => Assert.Equal(2, world.TowersNum));
         }
 
         [Fact]
@@ -161,21 +215,8 @@ namespace Tests
         [Fact]
         public void WinningTheLastLevelShowsTheFinalScreenAndStory()
         {
-            // V checks every checkpoint in debug mode (the name "debugmodeon" on the leaderboard).
             GameCampaignScreen game = Play(Settings.LevelMax, Settings.LevelMax);
-            TestGame.Run(m => Settings.DebugModeIsOn = true);
-            try
-            {
-                TestGame.Until(m =>
-                {
-                    game.HandleInput(new GameTime(), TestGame.Press(Keys.V));
-                    return m.GetTopScreen().GetType().Name == "StoryScreen" && m.GetScreens().Any(s => s.GetType().Name == "FinalCampaignScreen");
-                });
-            }
-            finally
-            {
-                TestGame.Run(m => Settings.DebugModeIsOn = false);
-            }
+            CheckAllCheckpoints(game, m => m.GetTopScreen().GetType().Name == "StoryScreen" && m.GetScreens().Any(s => s.GetType().Name == "FinalCampaignScreen"));
         }
 
         [Fact]

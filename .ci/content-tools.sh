@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Machine setup for building 002_LostBitsAndroid/Content/Content.mgcb with MonoGame's mgcb 3.8.3
+# Machine setup for building LostBitsAndroid/Content/Content.mgcb with MonoGame's mgcb 3.8.3
 # on Debian (x86_64 or arm64). Run after the apt packages are installed:
 #   libfreeimage-dev libfreetype-dev fontconfig fonts-dejavu-core libassimp5 ffmpeg
 # - Models: the libassimp.so bundled with the tool needs glibc 2.38; Debian's libassimp5 is linked
@@ -13,7 +13,7 @@ tools="$packages/monogame.content.builder.task/3.8.3/build/dotnet-tools"
 
 # The build installs the tool here itself; doing it now lets the library link go in first.
 if [ ! -x "$tools/mgcb" ]; then
-    dotnet restore "$root/002_LostBitsAndroid/LostBitsAndroid.csproj"
+    dotnet restore "$root/LostBitsAndroid/LostBitsAndroid.csproj"
     mkdir -p "$tools"
     (cd "$tools" && dotnet tool install dotnet-mgcb --version 3.8.3 --tool-path .)
 fi

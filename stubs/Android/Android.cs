@@ -1,4 +1,4 @@
-// Plain stand-in for the Android types (Mono.Android) that 002's Activity1 and Game1 name, written
+// Plain stand-in for the Android types (Mono.Android) that LostBitsAndroid's Activity1 and Game1 name, written
 // from their calls. There is no Android here: the activity is driven by Launcher/Program.cs and the
 // game draws into its own MonoGame DesktopGL window.
 using System;

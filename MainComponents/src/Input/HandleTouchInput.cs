@@ -59,7 +59,7 @@ namespace Input
         public HandleTouchInput(World game_world, Camera camera, int team)
         {
             BkgOffset = new Vector2(10, 10);
-            // Replaces the 0.002 initializer, so the depth offset scales with the world scale.
+            // The depth offset scales with the world scale: 20 at a scale of 1000.
             Z = 2 * Settings.WorldScale / 100;
             GameWorld = game_world;
             MyCamera = camera;

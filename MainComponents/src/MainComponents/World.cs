@@ -971,27 +971,27 @@ namespace MainComponents
         private void CollisionActiveObstacleProjectile()
         {
             List<BaseObject> active_obstacles = GameObjectsManager.GetActiveObstacles();
-            List<BaseObject> at2 = new List<BaseObject>();
+            List<BaseObject> walls_that_hit = new List<BaseObject>();
             for (int i = 0; i < active_obstacles.Count; i++)
             {
                 ObstacleActive obs = active_obstacles[i] as ObstacleActive;
                 // First pass over active walls. Each projectile the wall hits adds that wall to
-                // at2 again, so a wall can be listed several times.
+                // walls_that_hit again, so a wall can be listed several times.
                 if (obs is ObstacleWall && obs.IsActive)
                 {
                     List<ProjectileBase> projectiles = ProjectileManager.GetProjectiles(obs.ActiveZone);
                     for (int j = 0; j < projectiles.Count; ++j)
                     {
                         if (obs.AttackProjectile(projectiles[j]))
-                            at2.Add(obs);
+                            walls_that_hit.Add(obs);
                     }
                 }
             }
             // Second pass: AttackProjectile2 runs on every projectile in the zone, once for each
-            // entry in at2, not once per wall.
-            for (int i = 0; i < at2.Count; i++)
+            // entry in walls_that_hit, not once per wall.
+            for (int i = 0; i < walls_that_hit.Count; i++)
             {
-                ObstacleActive obs = at2[i] as ObstacleActive;
+                ObstacleActive obs = walls_that_hit[i] as ObstacleActive;
                 List<ProjectileBase> projectiles = ProjectileManager.GetProjectiles(obs.ActiveZone);
                 for (int j = 0; j < projectiles.Count; ++j)
                 {

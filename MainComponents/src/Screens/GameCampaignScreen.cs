@@ -576,13 +576,13 @@ namespace Screens
                     GUIButtonSize = 75;
             
 
-            Button tmp = new Button("pause", "", new Rectangle((int)PauseBtPoseOffset.X, (int)PauseBtPoseOffset.Y , GUIButtonSize, GUIButtonSize), GraphicManager.GUIButtonPause);
-            tmp.InactiveColor = Color.White;
-            tmp.onClick += new EHandler(PauseButtonClicked);
-            tmp.onClick += new EHandler(PlaySelectSound);
-            tmp.onMouseEnter += new EHandler(OnActivation);
-            tmp.onMouseLeave += new EHandler(OnDesActivation);
-            GUIManager.AddControl(tmp);
+            Button pause_button = new Button("pause", "", new Rectangle((int)PauseBtPoseOffset.X, (int)PauseBtPoseOffset.Y , GUIButtonSize, GUIButtonSize), GraphicManager.GUIButtonPause);
+            pause_button.InactiveColor = Color.White;
+            pause_button.onClick += new EHandler(PauseButtonClicked);
+            pause_button.onClick += new EHandler(PlaySelectSound);
+            pause_button.onMouseEnter += new EHandler(OnActivation);
+            pause_button.onMouseLeave += new EHandler(OnDesActivation);
+            GUIManager.AddControl(pause_button);
 
             IsGUIInitialized = true;
             if (IsMouseOn())

@@ -165,9 +165,6 @@ public class BackgroundAnimation
 
 
 
-        // This value is not used.
-        float k = (float)Managers.GraphicManager.Width / Managers.GraphicManager.Height;
-
         this.TextureRatio = (float)Managers.GraphicManager.Bkg2.Height / Managers.GraphicManager.Bkg2.Width;
         Microsoft.Xna.Framework.Color Color = new(75, 174, 177);
 

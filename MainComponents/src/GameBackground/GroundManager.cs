@@ -230,7 +230,6 @@ namespace GameBackground
                     {
                         if (Cubes[j][i] != null)
                         {
-                            double distRadivs = Math.Sqrt((i * i) + (j * j));
                             Zinit[j, i] = -1 * ((float)rand.NextDouble() * (randInitZMax - randInitZMin) + randInitZMin) - 25.0f;
                         }
                     }
@@ -274,7 +273,6 @@ namespace GameBackground
                     {
                         if (Cubes[j][i] != null)
                         {
-                            double distRadivs = Math.Sqrt((i * i) + (j * j));
                             Zinit[j, i] = -1 * ((float)rand.NextDouble() * (randInitZMax - randInitZMin) + randInitZMin) - 25.0f;
                         }
                     }
@@ -286,7 +284,6 @@ namespace GameBackground
                 {
                     if (Cubes[j][i] != null)
                     {
-                        double distRadivs = Math.Sqrt((i * i) + (j * j));
                         float origin = -1f;
                         Cubes[j][i].Position = new Vector3(i,
                                                            Easing.InSine(t, origin, Zinit[j, i] - origin, animDuration),

@@ -2,7 +2,6 @@ using System;
 using GameStateManagement;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using System.Diagnostics;
 using Microsoft.Xna.Framework.Graphics;
 using GameBackground;
 using Microsoft.Xna.Framework.Input;
@@ -213,11 +212,6 @@ namespace Screens
         /// </summary>
         public GameCampaignScreen(int level, BackgroundAnimation bkg_anim, bool load_objects_in_update = true) : this(level)
         {
-            // The stopwatch is started but never read in this constructor.
-            Stopwatch sw = new Stopwatch();
-            sw.Reset();
-            sw.Start();
-
             //load level
             LoadObjectsInUpdate = load_objects_in_update;
             // When objects stream in during Update, the level counts as unloaded until

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using GameStateManagement;
 using GameBackground;
 using MainComponents;
-using System.Diagnostics;
 using System.Threading;
 
 
@@ -366,10 +365,6 @@ namespace Screens
 
         protected void LoadPreview(int level, ref GameCampaignScreen screen)
         {
-            Stopwatch stopwatch = new Stopwatch();
-            stopwatch.Reset();
-            stopwatch.Start();
-
             screen= new GameCampaignScreen(level, BkgAnimation, true);
             screen.DrawMenu = false;
             screen.DrawTouchControls = false;
@@ -389,11 +384,6 @@ namespace Screens
         /// </summary>
         protected static void LoadPreview1()
         {
-            #region debug
-            Stopwatch stopwatch = new Stopwatch();
-            stopwatch.Reset();
-            stopwatch.Start();
-            #endregion
             PreviewScreen1 = new GameCampaignScreen(PreviewLevel1, BkgAnimation, false);
             PreviewScreen1.DrawMenu = false;
             PreviewScreen1.DrawTouchControls = false;
@@ -407,11 +397,6 @@ namespace Screens
         }
         protected static void LoadPreview2()
         {
-            #region debug
-            Stopwatch stopwatch = new Stopwatch();
-            stopwatch.Reset();
-            stopwatch.Start();
-            #endregion
             PreviewScreen2 = new GameCampaignScreen(PreviewLevel2, BkgAnimation, false);
             PreviewScreen2.DrawMenu = false;
             PreviewScreen2.DrawTouchControls = false;

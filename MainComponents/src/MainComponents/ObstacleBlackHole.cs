@@ -35,7 +35,7 @@ namespace MainComponents
 
 
             // Number of attack ticks that fall within one cell crossing, using a frame of 33 ms.
-            float delay_ms = ProjectileBase.TimeBetweenCells / this.AttackEachFrame / (33);
+            float delay_ms = ProjectileBase.TimeBetweenCells / this.AttackEachFrame / Settings.MilisecondsPerFrame;
 
             // Static case: no timer or a single team, so ownership never changes.
             if (ActivityTimer == 0 || this.TeamAll.Length < 2)
@@ -91,8 +91,7 @@ namespace MainComponents
                 ms_left = ms_left - (ms_left - ProjectileBase.TimeBetweenCells);
 
                 // Converts the capped time into attack ticks at 30 frames per second.
-                float damage = (float)(ms_left / (1000f / 30f) / this.AttackEachFrame);
-                return damage;
+                return ms_left / (1000f / 30f) / this.AttackEachFrame;
             }
 
         }

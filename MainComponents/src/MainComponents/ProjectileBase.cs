@@ -1202,18 +1202,15 @@ namespace MainComponents
                 int dataindex = k + Settings.NNDirections;
                 // state_data must hold 2 × NNDirections values. The second half sets the line
                 // length, inverted against the world scale, and only positive values are drawn.
-                float tmp = Settings.WorldScale / state_data[k];
-                float tmpx = Settings.WorldScale / state_data[dataindex];
-                float strechh = Math.Min(tmp, tmpx);
-                strechh = tmpx;
-                if (strechh != 0)
+                float line_length = Settings.WorldScale / state_data[dataindex];
+                if (line_length != 0)
                 {
                     Vector3 shift;
                     shift.Y = 0;
                     // Line k points at an equal fraction of a full circle in the horizontal plane.
                     float angle = ((float)k / (float)Settings.NNDirections * (float)Math.PI * 2);
-                    shift.X = strechh * (float)Math.Cos(angle);
-                    shift.Z = strechh * (float)Math.Sin(angle);
+                    shift.X = line_length * (float)Math.Cos(angle);
+                    shift.Z = line_length * (float)Math.Sin(angle);
                     if (state_data[dataindex] > 0)
                     {
                         StateLines[k].Color = Color.Red;

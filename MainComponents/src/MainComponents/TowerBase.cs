@@ -163,8 +163,7 @@ namespace MainComponents
 
             // Period of the next level, so the UI can show the rate after upgrade; level 4 asks
             // for level 5, which falls to the 50 branch.
-            float temp = EnergyGenerationSpeedCalc(Level + 1);
-            LevelUpEnergyPerTimeTick = (float)temp / (float)EnergyStep;
+            LevelUpEnergyPerTimeTick = (float)EnergyGenerationSpeedCalc(Level + 1) / EnergyStep;
         }
 
         protected void UpdateGeometryLevelChange()

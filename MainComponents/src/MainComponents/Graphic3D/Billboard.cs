@@ -29,10 +29,10 @@ namespace MainComponents.Graphic3D
 
     protected override void SetPosition()
     {
-      Matrix matrix1 = Matrix.CreateTranslation(this.Position);
-      Matrix matrix2 = Matrix.CreateScale(this.Size);
+      Matrix translation = Matrix.CreateTranslation(this.Position);
+      Matrix scale = Matrix.CreateScale(this.Size);
       // Scale is applied before translation, so Size does not move the plane.
-      this.World = matrix2 * matrix1;
+      this.World = scale * translation;
     }
 
     protected override void BuildGeometry() => Object3DManager.CreateUnityPlaneTexturedForBillboard(out this.PrimitiveStartIndex, out this.PrimitivesNum, out this.BoundingBoxMin, out this.BoundingBoxMax);

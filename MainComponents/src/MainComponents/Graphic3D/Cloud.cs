@@ -24,11 +24,11 @@ namespace MainComponents.Graphic3D
 
     protected override void SetPosition()
     {
-      Matrix matrix1 = Matrix.CreateTranslation(this.Position);
-      Matrix matrix2 = Matrix.CreateScale(this.Size);
+      Matrix translation = Matrix.CreateTranslation(this.Position);
+      Matrix scale = Matrix.CreateScale(this.Size);
       // Order is scale, then rotation, then translation, so the model is scaled along its own axes
       // before it turns.
-      this.World = matrix2 * this.Rotation * matrix1;
+      this.World = scale * this.Rotation * translation;
     }
 
     protected override void SetPositionPhysics()

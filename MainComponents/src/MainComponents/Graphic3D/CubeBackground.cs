@@ -112,9 +112,9 @@ namespace MainComponents.Graphic3D
 
     protected override void SetPosition()
     {
-      Matrix matrix1 = Matrix.CreateTranslation(this.Position);
-      Matrix matrix2 = Matrix.CreateScale(this.Size);
-      this.World = matrix2 * this.Rotation * matrix1;
+      Matrix translation = Matrix.CreateTranslation(this.Position);
+      Matrix scale = Matrix.CreateScale(this.Size);
+      this.World = scale * this.Rotation * translation;
     }
 
     public override void SetEffectParams(Effect effect)

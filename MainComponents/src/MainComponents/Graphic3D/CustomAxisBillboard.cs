@@ -46,38 +46,26 @@ namespace MainComponents.Graphic3D
 
     private Matrix Rotate(Vector3 point1, Vector3 point2)
     {
-      // The inverse view-projection and the vector toward it are computed but then overwritten by
-      // the cross product below.
-      Matrix matrix = Matrix.Invert(this.MyCamera.View * this.MyCamera.Projection);
-      Vector3 translation = matrix.Translation;
-      Vector3 forward;
-      Vector3 left;
-      Vector3 up;
-      forward = point2 - point1;
+      Vector3 forward = point2 - point1;
       float length = forward.Length();
       forward.Normalize();
-      left = translation - point1;
-      left.Normalize();
-      up = this.MyCamera.Up;
+      Vector3 up = this.MyCamera.Up;
       up.Normalize();
       // If forward is parallel to the camera's up vector, the cross product is zero and
       // normalizing it gives NaN.
-      left = Vector3.Cross(forward, up);
+      Vector3 left = Vector3.Cross(forward, up);
       left.Normalize();
-      Matrix identity = Matrix.Identity;
-      Vector3 vector3;
-      vector3 = new Vector3();
-      vector3 = point2 - point1;
+      Matrix world = Matrix.Identity;
       // The plane is centred at the midpoint. For example, points (0,0,0) and (4,0,0) give a
       // centre of (2,0,0) and a length of 4.
-      vector3 = point1 + vector3 / 2f;
+      Vector3 midpoint = point1 + (point2 - point1) / 2f;
       forward *= length;
-      identity.Right = forward;
+      world.Right = forward;
       // The height comes from Settings.WorldScale, not from Size.
-      identity.Up = up * (float) Settings.WorldScale;
-      identity.Backward = left;
-      identity.Translation = vector3;
-      return identity;
+      world.Up = up * (float) Settings.WorldScale;
+      world.Backward = left;
+      world.Translation = midpoint;
+      return world;
     }
 
     public void SetPosition(Vector3 point1, Vector3 point2)

@@ -40,9 +40,7 @@ namespace MainComponents.GameObjects
         }
         public override void Update(MyGameTime game_time)
         {
-            // Adds the total time rather than the elapsed time per update, so the appearing delay
-            // passes much sooner than with the base Update.
-            ElapsedTime += game_time.ElapsedTimeTotalMilliseconds;
+            ElapsedTime += game_time.ElapsedTimeMilliseconds;
             switch (State)
             {
                 case ActiveObjectState.Appearing:

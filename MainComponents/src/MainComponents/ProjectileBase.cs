@@ -542,7 +542,7 @@ namespace MainComponents
             data[di++] = LaunchTime;
             // Positions are sent as fixed point at 1/10000, truncated toward zero.
             data[di++] = (int)(this.Center.X * 10000);
-            data[di++] = (int)(this.Center.Y * 10000);
+            data[di++] = (int)(this.Center.Z * 10000);
             data[di++] = Team;
             data[di++] = Energy;
             // Nine slots are reserved. When there is no start tower, the slot is skipped so the

@@ -235,7 +235,7 @@ namespace MainComponents
             // Coordinates are sent as fixed-point integers with four decimals, e.g. 1.23456
             // becomes 12345.
             data[i++] = (int)(Center.X * 10000);
-            data[i++] = (int)(Center.Y * 10000);
+            data[i++] = (int)(Center.Z * 10000);
             data[i++] = Team;
             data[i++] = Energy;
             data[i++] = 0;//level not used

@@ -64,8 +64,8 @@ namespace Screens
 		{
 			Title = title;
 
-			TransitionOnTime = TimeSpan.FromSeconds(10);
-			TransitionOffTime = TimeSpan.FromSeconds(10);
+			TransitionOnTime = TimeSpan.FromSeconds(0.5);
+			TransitionOffTime = TimeSpan.FromSeconds(0.5);
 
 			EnterKey = Keys.Enter;
 			ExitKey = Keys.Escape;

@@ -18,7 +18,8 @@ if [ ! -x "$tools/mgcb" ]; then
     (cd "$tools" && dotnet tool install dotnet-mgcb --version 3.8.3 --tool-path .)
 fi
 
-assimp="$(/sbin/ldconfig -p | awk '/libassimp\.so\.5 /{print $NF; exit}')"
+# awk reads the whole list: leaving early can stop ldconfig with SIGPIPE, which pipefail turns into a failure.
+assimp="$(/sbin/ldconfig -p | awk '/libassimp\.so\.5 / && !found {print $NF; found = 1}')"
 for dir in "$tools"/.store/dotnet-mgcb/3.8.3/dotnet-mgcb/3.8.3/tools/*/any; do
     ln -sf "$assimp" "$dir/libassimp.so"
 done
